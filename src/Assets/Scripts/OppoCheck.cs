@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class OppoCheck : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+		if(transform.childCount>0)
+			transform.GetChild(0).gameObject.SetActive(ZenleLor.channel == "oppo");
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

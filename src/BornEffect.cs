@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class BornEffect : MonoBehaviour
+{
+    public Renderer renderer1;
+    public Renderer renderer2;
+    public Renderer renderer3;
+    public Renderer renderer4;
+
+    private List<Material> mats;
+    public void ShwoEffect(Color color)
+    {
+        if (mats==null)
+        {
+            mats = new List<Material>();
+            mats.Add( BornMatHelper.ins.GetMat1(color));
+            mats.Add( BornMatHelper.ins.GetMat1(color));
+            mats.Add( BornMatHelper.ins.GetMat2(color));
+            mats.Add( BornMatHelper.ins.GetMat2(color));
+            renderer1.materials[0] = mats[mats.Count-4];
+            renderer2.materials[0] = mats[mats.Count-3];
+            renderer3.materials[0] = mats[mats.Count-2];
+            renderer4.materials[0] = mats[mats.Count-1];
+            TimerManager.Destroy("delayDestory");
+            TimerManager.AddDelayTimer("delayDestory"+gameObject.GetInstanceID(), 1,
+                (args) =>
+                {
+                    foreach (var mat in mats)
+                    {
+                        if (mat!=null) DestroyImmediate(mat);
+                    }
+                    mats.Clear();
+                    gameObject.SetActive(false);
+                });
+        }
+    }
+
+    public void Close()
+    {
+        if (mats==null) return;
+        TimerManager.Destroy("delayDestory");
+        foreach (var mat in mats)
+        {
+            if (mat!=null) DestroyImmediate(mat);
+        }
+        mats.Clear();
+        gameObject.SetActive(false);
+    }
+}
