@@ -18,7 +18,7 @@ public class FPS : MonoBehaviour
        	transform.SetAsLastSibling();
         while (updatePoints.Count > 0)
         {
-            if (Time.unscaledTime - updatePoints.Peek() > 1)
+            if (Time.unscaledTime - updatePoints.Peek() <= 1)
             break;
             updatePoints.Dequeue();
         }

@@ -213,7 +213,7 @@ public class GameCtrl : MonoBehaviour
     /// </summary>
     void GameInit()
     {
-        MapObj = Instantiate(instance.GameMode == GameMode.mormal ? mormalMap : shootMap,
+        MapObj = Instantiate(instance.GameMode == GameMode.normal ? mormalMap : shootMap,
             new Vector3(-20, 0.5f, -8), Quaternion.identity, transform);
         //颜色属性列表
         List<int> colorList = new List<int>();
@@ -243,7 +243,7 @@ public class GameCtrl : MonoBehaviour
     {
         switch (this.GameMode)
         {
-            case GameMode.mormal:
+            case GameMode.normal:
                 //创建NPC
                 for (int i = 0; i < Count; i++)
                 {

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using HyperCasual;
-using TJ;
+using VELMENEX;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -175,7 +175,7 @@ public class TitleScene : SceneCtrl
             PayBtn.SetActive(true);
             TJIap.Param p = new TJIap.Param();
             //恢复支付反馈
-                p.cbi.Add(TJ.DevKit.EventType.结束, (List<TJ.IAP.Param> list) =>
+                p.cbi.Add(VELMENEX.DevKit.EventType.结束, (List<VELMENEX.IAP.Param> list) =>
                 {
                     Debug.Log(115);
                     foreach (var item in list)
@@ -184,27 +184,27 @@ public class TitleScene : SceneCtrl
                         if (item.product.name.Equals("金币300"))
                         {
                             coinUnit.AddCoin(300, Vector3.zero);
-                            TJ.IAP.Api.Consume(item);
+                            VELMENEX.IAP.Api.Consume(item);
                         }
 						if (item.product.name.Equals("周卡会员"))
                         {
                             PlayerPrefs.SetString("WeekMemberBuyTime", System.DateTime.Now.ToString());
-                            TJ.IAP.Api.Consume(item);
+                            VELMENEX.IAP.Api.Consume(item);
                         }
                         if (item.product.name.Equals("金币600"))
                         {
                             coinUnit.AddCoin(600, Vector3.zero);
-                            TJ.IAP.Api.Consume(item);
+                            VELMENEX.IAP.Api.Consume(item);
                         }
                         if (item.product.name.Equals("金币1800"))
                         {
                             coinUnit.AddCoin(1800, Vector3.zero);
-                            TJ.IAP.Api.Consume(item);
+                            VELMENEX.IAP.Api.Consume(item);
                         }
                         if (item.product.name.Equals("金币3300"))
                         {
                             coinUnit.AddCoin(3300, Vector3.zero);
-                            TJ.IAP.Api.Consume(item);
+                            VELMENEX.IAP.Api.Consume(item);
                         }
                     }
                 });
@@ -328,7 +328,7 @@ public class TitleScene : SceneCtrl
 	{
         Event("sjan");
         AudioManager.PlaySound(1);
-        string namenew = NameCreater.GetName(1)[0];
+        string namenew = NameCreater.GetName(1, 0)[0];
         inputField.text = namenew;
         NameCreater.SetPlayerName(namenew);
         TJAds.Param p = new TJAds.Param();
@@ -414,14 +414,14 @@ public class TitleScene : SceneCtrl
     public void ShootModeWatchAdsUnlocked()
 	{
         TJAds.Param p = new TJAds.Param();
-        p.cbi.Add(TJ.DevKit.EventType.发放奖励, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () =>
         {
             watchAdsUnlocked = true;
             levelLimit.SetActive(false);
             PlayerPrefs.SetString("WatchAdsUnlockedShootMode", "true");
             StartShootGame();
         });
-        p.cbi.Add(TJ.DevKit.EventType.没有广告, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, () =>
         {
             ZenleLor.ShowToast("没有广告");
         });
@@ -597,7 +597,7 @@ public class TitleScene : SceneCtrl
 	{
         AudioManager.PlaySound(1);
         TJAds.Param p = new TJAds.Param();
-        p.cbi.Add(TJ.DevKit.EventType.发放奖励, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () =>
         {
             StartNPCCount = 6;
             if (selectedGamemode == GameMode.shoot)
@@ -648,7 +648,7 @@ public class TitleScene : SceneCtrl
             }
         });
         p.extraAd = true;
-        p.cbi.Add(TJ.DevKit.EventType.没有广告, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, () =>
         {
             Debug.Log("没有广告");
         });
@@ -838,7 +838,7 @@ public class TitleScene : SceneCtrl
     {
         Event("Sphqpf" + curcircleIndex);
         TJAds.Param p = new TJAds.Param();
-        p.cbi.Add(TJ.DevKit.EventType.发放奖励, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () =>
         {
             int adcount = PlayerPrefs.GetInt("ADGetCircle" + curcircleIndex, 0);
             adcount += 1;
@@ -852,11 +852,11 @@ public class TitleScene : SceneCtrl
             SelectCircle(curcircleIndex);
         });
         p.extraAd = true;
-        p.cbi.Add(TJ.DevKit.EventType.不发奖励, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.不发奖励, () =>
         {
             Debug.Log("没有广告");
         });
-        p.cbi.Add(TJ.DevKit.EventType.没有广告, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, () =>
         {
             Debug.Log("没有广告");
         });
@@ -1311,7 +1311,7 @@ public class TitleScene : SceneCtrl
     {
         Event("shiyongpifu");
         TJAds.Param p = new TJAds.Param();
-        p.cbi.Add(TJ.DevKit.EventType.发放奖励, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () =>
         {
             PlayerPrefs.SetString("BuffTimeCircle" + 14, System.DateTime.Now.Ticks.ToString());
             CloseShiyong();
@@ -1321,11 +1321,11 @@ public class TitleScene : SceneCtrl
             CircleSprite.GetComponent<CircelSkin>().SetCircle(14);
         });
         p.extraAd = true;
-        p.cbi.Add(TJ.DevKit.EventType.不发奖励, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.不发奖励, () =>
         {
             Debug.Log("没有广告");
         });
-        p.cbi.Add(TJ.DevKit.EventType.没有广告, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, () =>
         {
             Debug.Log("没有广告");
         });
@@ -1336,7 +1336,7 @@ public class TitleScene : SceneCtrl
     {
         Event("Spsypf" + curcircleIndex);
         TJAds.Param p = new TJAds.Param();
-        p.cbi.Add(TJ.DevKit.EventType.发放奖励, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () =>
         {
             PlayerPrefs.SetString("BuffTimeCircle" + curcircleIndex, System.DateTime.Now.Ticks.ToString());
             CloseShiyong();
@@ -1347,11 +1347,11 @@ public class TitleScene : SceneCtrl
             SelectCircle(curcircleIndex);
         });
         p.extraAd = true;
-        p.cbi.Add(TJ.DevKit.EventType.不发奖励, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.不发奖励, () =>
         {
             Debug.Log("没有广告");
         });
-        p.cbi.Add(TJ.DevKit.EventType.没有广告, () =>
+        p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, () =>
         {
             Debug.Log("没有广告");
         });

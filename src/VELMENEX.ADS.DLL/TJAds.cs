@@ -11,6 +11,8 @@ public static class TJAds
 		CENTER = 17,
 		TOP = 48,
 		BOTTOM = 80,
+		顶部 = TOP,
+		首页 = BOTTOM | CENTER,
 	}
 
 	public enum Tag

@@ -1,9 +1,9 @@
 using System;
 using UnityEngine;
-using TJ.DevKit;
-using TJ;
+using VELMENEX.DevKit;
+using VELMENEX;
 using UnityEngine.Events;
-using EventType = TJ.DevKit.EventType;
+using EventType = VELMENEX.DevKit.EventType;
 
 public class Ads : MonoBehaviour
 {

@@ -106,7 +106,7 @@ public class GameScene : SceneCtrl
 
         TJAds.ShowBanner(new TJAds.Param() { place = TJAds.Place.顶部 });
 
-        if (GameCtrl.instance.GameMode == GameMode.Duel)
+        if (GameCtrl.instance.GameMode == GameMode.normal)
         {
             GameTime = 120;
         }
@@ -208,7 +208,7 @@ public class GameScene : SceneCtrl
         {
             cd = 0;
             //scoreRank
-            if (GameCtrl.instance.GameMode == GameMode.Duel)
+            if (GameCtrl.instance.GameMode == GameMode.normal)
             {
 
                 ListPlayers.Sort((x, y) =>

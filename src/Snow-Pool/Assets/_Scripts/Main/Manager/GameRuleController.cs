@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using HyperCasual;
+using UniRx;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+/// <summary>
+/// 雪玉モードの試合の進行
+/// 敵を用意して動かし、落ちたプレイヤーを数えて、勝ち負けを決め、結果で Finish 画面を開く
+/// </summary>
+public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
+{
+    [SerializeField] private int                  playerNum      = 6;
+    [SerializeField] private BallHolderController enemyPrefab;
+    [SerializeField] private float                spawnRadius    = 5f;
+    // 雪玉が投げられる大きさの時、物理フレームごとに投げる確率
+    [SerializeField] private float                enemyShootRate = 0.01f;
+    [SerializeField] private List<NameAnchor>     nameAnchors     = new List<NameAnchor>();
+    [SerializeField] private List<DirectionGuide> directionGuides = new List<DirectionGuide>();
+
+    private readonly List<BallHolderController> enemies = new List<BallHolderController>();
+    private BallHolderController player;
+
+    // 自分を含めた人数
+    public int PlayerNum => playerNum;
+
+    public List<BallHolderController> ActiveEnemies => enemies;
+
+    public BallHolderController Player
+    {
+        get { return player != null ? player : (player = PlayerStateController.Instance.GetComponent<BallHolderController>()); }
+    }
+
+    public event Action<BallHolderController> OnDeadPlayer;
+
+    public event Action<BallHolderController> OnWonPlayer;
+
+    private void Start()
+    {
+        SpawnEnemies();
+        Player.OnDead += () => OnDead(Player);
+
+        StateManager.CountDown.OnStart.Subscribe(_ => PlaceEnemies()).AddTo(this);
+
+        // 指を離すと雪玉を投げる
+        StateManager.Game.OnUpdate.Subscribe(_ =>
+        {
+            if (Input.GetMouseButtonUp(0)) Player.Shoot();
+        }).AddTo(this);
+
+        StateManager.Game.OnFixedUpdate
+            .Merge(StateManager.LosePlayer.OnFixedUpdate)
+            .Merge(StateManager.Result.OnFixedUpdate)
+            .Subscribe(_ => DriveEnemies()).AddTo(this);
+
+        StateManager.Game.OnFixedUpdate.Subscribe(_ => directionGuides.ForEach(g => g.UpdatePosition())).AddTo(this);
+
+        StateManager.Result.OnStart.Subscribe(_ => SceneManager.instance.ChangeTo(SceneManager.SceneName.Finish)).AddTo(this);
+
+        // タイトルに戻ったら次の試合の敵を用意する
+        StateManager.Back.OnStart.Subscribe(_ => SpawnEnemies()).AddTo(this);
+    }
+
+    private void SpawnEnemies()
+    {
+        foreach (var enemy in enemies)
+        {
+            if (enemy != null) Destroy(enemy.gameObject);
+        }
+        enemies.Clear();
+
+        var names = NameCreater.GetName(playerNum - 1, Random.Range(1, 4));
+        for (var i = 0; i < playerNum - 1; i++)
+        {
+            var enemy = Instantiate(enemyPrefab, transform);
+            enemy.gameObject.SetActive(false);
+            enemy.GetComponent<Rigidbody>().isKinematic = true;
+            enemy.PlayerName = names[i];
+            enemy.Rank       = Mathf.Max(0, ScoreManager.Instance.Rank + Random.Range(-2, 3));
+            enemy.OnDead    += () => OnDead(enemy);
+            enemies.Add(enemy);
+        }
+    }
+
+    // 敵をフィールドの円周上に並べる (プレイヤーは中央)
+    private void PlaceEnemies()
+    {
+        for (var i = 0; i < enemies.Count; i++)
+        {
+            var enemy = enemies[i];
+            enemy.transform.SetParent(transform);
+            enemy.gameObject.SetActive(true);
+            enemy.initAttitude();
+            enemy.transform.position = Quaternion.Euler(0f, 360f * (i + 1) / playerNum, 0f) * Vector3.forward * spawnRadius;
+            enemy.transform.rotation = Quaternion.LookRotation(-enemy.transform.position);
+            enemy.GetComponent<Rigidbody>().isKinematic = false;
+            enemy.SetSnowBall();
+        }
+
+        var all = new List<BallHolderController> { Player };
+        all.AddRange(enemies);
+        for (var i = 0; i < nameAnchors.Count && i < all.Count; i++) nameAnchors[i].SetPlayer(all[i]);
+        for (var i = 0; i < directionGuides.Count && i < enemies.Count; i++) directionGuides[i].Init(enemies[i], enemies[i].mColor);
+    }
+
+    private void DriveEnemies()
+    {
+        foreach (var enemy in enemies)
+        {
+            if (enemy.isDead || !enemy.gameObject.activeInHierarchy) continue;
+
+            enemy._FixedUpdate();
+            if (!enemy.CanShoot() && Random.value < enemyShootRate) enemy.Shoot();
+        }
+    }
+
+    private void OnDead(BallHolderController dead)
+    {
+        if (!StateManager.Instance.NowStateIs(StateManager.Game)) return;
+
+        if (OnDeadPlayer != null) OnDeadPlayer.Invoke(dead);
+
+        if (dead == Player)
+        {
+            StateManager.Instance.ShiftTo(StateManager.LosePlayer);
+        }
+        else if (enemies.All(e => e.isDead))
+        {
+            if (OnWonPlayer != null) OnWonPlayer.Invoke(Player);
+            StateManager.Instance.ShiftTo(StateManager.Success);
+        }
+    }
+}
