@@ -143,7 +143,6 @@ namespace UnityEngine
 		// ---- lifecycle ----
 		internal sealed class Deferral : IDisposable { public void Dispose() => deferred--; }
 		internal static IDisposable Defer() { deferred++; return new Deferral(); }
-		internal static void Activate(GameObject g) => Refresh(g);
 
 		internal static void Refresh(GameObject g)
 		{
@@ -271,22 +270,17 @@ namespace UnityEngine
 	{
 		const float Frame = 1f / 60f;
 		internal static bool inFixed;
+		/// <summary>1/60 s a frame; fixedDeltaTime inside FixedUpdate and physics.</summary>
 		public static float deltaTime => inFixed ? fixedDeltaTime : Frame;
-		public static float unscaledDeltaTime { get; private set; }
+		public static float unscaledDeltaTime => Frame;
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
+		public static float unscaledTime => time;
 		internal static float fixedTime;
-		public static float fixedDeltaTime = 0.02f;
+		public static float fixedDeltaTime => 0.02f;
 		public static int frameCount { get; private set; }
 
-		internal static void Reset() { time = unscaledTime = fixedTime = unscaledDeltaTime = 0; frameCount = 0; }
-		internal static void Advance()
-		{
-			frameCount++;
-			unscaledDeltaTime = Frame;
-			unscaledTime += Frame;
-			time += Frame;
-		}
+		internal static void Reset() { time = fixedTime = 0; frameCount = 0; }
+		internal static void Advance() { frameCount++; time = frameCount * Frame; }
 	}
 
 	public static class Debug

@@ -77,13 +77,14 @@ namespace UnityEngine
 		public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
 		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		// the object itself is searched even when inactive (the game's scripts rely on it, as in Unity); its children when active
+		// activity counts from this object down: it is searched itself even when inactive, a child when it is activeSelf
+		// (the game's scripts rely on this, as in Unity)
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var result = new List<T>();
 			void Walk(GameObject g)
 			{
-				if (!includeInactive && g != this && !g.activeInHierarchy) return;
+				if (!includeInactive && g != this && !g.active) return;
 				result.AddRange(g.components.OfType<T>());
 				foreach (Transform c in g.tr) Walk(c.gameObject);
 			}

@@ -17,7 +17,7 @@ namespace UnityEngine
 	{
 		static bool held, down, up;
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		static readonly Queue<char> pointerEvents = new Queue<char>();   // 'd' down, 'm' move, 'u' up: handed to the UI in the next frame
+		static readonly Queue<char> pointerEvents = new Queue<char>();   // 'd' down, 'u' up: handed to the UI in the next frame
 		static GameObject pressed, clickTarget;
 
 		public static Vector3 mousePosition { get; private set; }
@@ -39,7 +39,7 @@ namespace UnityEngine
 		{
 			while (pointerEvents.Count > 0)
 			{
-				var data = new PointerEventData { position = mousePosition };
+				var data = new PointerEventData();
 				var hit = UIHit(mousePosition);
 				if (pointerEvents.Dequeue() == 'd')
 				{

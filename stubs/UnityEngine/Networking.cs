@@ -20,23 +20,20 @@ namespace UnityEngine.Networking
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly string url;
-		Task<(byte[] data, string error)> task;
+		UnityWebRequestAsyncOperation operation;
 		UnityWebRequest(string url) { this.url = url; }
 
 		public static UnityWebRequest Get(string url) => new UnityWebRequest(url);
 		public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 		public string error { get; private set; }
-		public bool isDone => task != null && task.IsCompleted && Finish();
+		public bool isDone => operation != null && operation.isDone;
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
-			var op = new UnityWebRequestAsyncOperation();
-			task = Fetch(url);
-			task.ContinueWith(_ => op.isDone = true);
-			return op;
+			operation = new UnityWebRequestAsyncOperation();
+			Fetch(url).ContinueWith(t => { (downloadHandler.data, error) = t.Result; operation.isDone = true; });
+			return operation;
 		}
-
-		bool Finish() { (downloadHandler.data, error) = task.Result; return true; }
 
 		internal static async Task<(byte[], string)> Fetch(string url)
 		{

@@ -71,7 +71,7 @@ namespace UnityEngine
 				if (at != null) { t.position = at.Value.pos; t.rotation = at.Value.rot; }
 				else if (parent == null || worldStays) { t.position = source.transform.position; t.rotation = source.transform.rotation; }
 			}
-			World.Activate(clone);
+			World.Refresh(clone);
 			return (T)map[original];
 		}
 
@@ -118,6 +118,10 @@ namespace UnityEngine
 					var list = (IList)Activator.CreateInstance(v.GetType());
 					foreach (var e in l) list.Add(CopyValue(e, map));
 					return list;
+				case IDictionary d:   // a material's properties
+					var dict = (IDictionary)Activator.CreateInstance(v.GetType());
+					foreach (DictionaryEntry e in d) dict[e.Key] = CopyValue(e.Value, map);
+					return dict;
 			}
 			var type = v.GetType();
 			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !(v is string) && !(v is Delegate))

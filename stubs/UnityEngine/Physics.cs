@@ -197,11 +197,10 @@ namespace UnityEngine
 		{
 			if (trigger)
 			{
-				if (phase == "Stay" && !(Live(a) && Live(b))) return;
 				Send(a, "OnTrigger" + phase, b);
 				Send(b, "OnTrigger" + phase, a);
 			}
-			else if (phase != "Stay" || Live(a) && Live(b))
+			else
 			{
 				Vector3 va = a.attachedRigidbody?.velocity ?? Vector3.zero, vb = b.attachedRigidbody?.velocity ?? Vector3.zero;
 				Send(a, "OnCollision" + phase, new Collision { collider = b, relativeVelocity = vb - va });

@@ -20,6 +20,7 @@ namespace UnityEngine
 		public static void Run(TextReader input, TextWriter output)
 		{
 			string line;
+			Wait(0.5f); // the first frames run before the player acts: the first screen has opened
 			while (!QuitRequested && (line = input.ReadLine()) != null)
 				if (!Execute(line, output)) break;
 		}

@@ -38,10 +38,7 @@ namespace UnityEngine.EventSystems
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 
-	public class PointerEventData
-	{
-		public Vector2 position;
-	}
+	public class PointerEventData { }
 
 	public class UIBehaviour : MonoBehaviour
 	{
@@ -201,7 +198,7 @@ namespace UnityEngine
 			sb.Append(line).Append('\n');
 			bool any = false;
 			foreach (Transform c in g.transform) any |= Write(c.gameObject, depth + 1, sb);
-			if (!shows && !any && depth > 0) { sb.Length = mark; return false; }
+			if (!shows && !any) { sb.Length = mark; return false; }
 			return true;
 		}
 	}

@@ -39,7 +39,6 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
 
     private void Start()
     {
-        SpawnEnemies();
         Player.OnDead += () => OnDead(Player);
 
         StateManager.CountDown.OnStart.Subscribe(_ => PlaceEnemies()).AddTo(this);
@@ -61,6 +60,7 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
 
         // タイトルに戻ったら次の試合の敵を用意する
         StateManager.Back.OnStart.Subscribe(_ => SpawnEnemies()).AddTo(this);
+        SpawnEnemies();
     }
 
     private void SpawnEnemies()
@@ -75,8 +75,8 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
         for (var i = 0; i < playerNum - 1; i++)
         {
             var enemy = Instantiate(enemyPrefab, transform);
-            enemy.gameObject.SetActive(false);
             enemy.GetComponent<Rigidbody>().isKinematic = true;
+            PlaceOnField(enemy, i);
             enemy.PlayerName = names[i];
             enemy.Rank       = Mathf.Max(0, ScoreManager.Instance.Rank + Random.Range(-2, 3));
             enemy.OnDead    += () => OnDead(enemy);
@@ -84,18 +84,19 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
         }
     }
 
-    // 敵をフィールドの円周上に並べる (プレイヤーは中央)
+    // 敵をフィールドの円周上に並べる (プレイヤーは中央)、みんな止まった状態で始める
     private void PlaceEnemies()
     {
+        Player.GetComponent<Rigidbody>().velocity = Vector3.zero;
         for (var i = 0; i < enemies.Count; i++)
         {
             var enemy = enemies[i];
             enemy.transform.SetParent(transform);
             enemy.gameObject.SetActive(true);
-            enemy.initAttitude();
-            enemy.transform.position = Quaternion.Euler(0f, 360f * (i + 1) / playerNum, 0f) * Vector3.forward * spawnRadius;
-            enemy.transform.rotation = Quaternion.LookRotation(-enemy.transform.position);
-            enemy.GetComponent<Rigidbody>().isKinematic = false;
+            PlaceOnField(enemy, i);
+            var rigid = enemy.GetComponent<Rigidbody>();
+            rigid.isKinematic = false;
+            rigid.velocity    = Vector3.zero;
             enemy.SetSnowBall();
         }
 
@@ -103,6 +104,13 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
         all.AddRange(enemies);
         for (var i = 0; i < nameAnchors.Count && i < all.Count; i++) nameAnchors[i].SetPlayer(all[i]);
         for (var i = 0; i < directionGuides.Count && i < enemies.Count; i++) directionGuides[i].Init(enemies[i], enemies[i].mColor);
+    }
+
+    private void PlaceOnField(BallHolderController enemy, int index)
+    {
+        enemy.initAttitude();
+        enemy.transform.position = Quaternion.Euler(0f, 360f * (index + 1) / playerNum, 0f) * Vector3.forward * spawnRadius;
+        enemy.transform.rotation = Quaternion.LookRotation(-enemy.transform.position);
     }
 
     private void DriveEnemies()
@@ -126,7 +134,7 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
         {
             StateManager.Instance.ShiftTo(StateManager.LosePlayer);
         }
-        else if (enemies.All(e => e.isDead))
+        else if (!Player.isDead && enemies.All(e => e.isDead))
         {
             if (OnWonPlayer != null) OnWonPlayer.Invoke(Player);
             StateManager.Instance.ShiftTo(StateManager.Success);

@@ -8,7 +8,7 @@ using UnityEngine;
 public class SnowBall : MonoBehaviour
 {
     [SerializeField] private float speed = 12f;
-    [SerializeField] private float blowPower = 2500f;
+    [SerializeField] private float blowPower = 600f;
     [SerializeField] private float lifeTime = 4f;
 
     private Rigidbody rigid;
