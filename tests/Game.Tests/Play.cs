@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -7,18 +8,30 @@ using UnityEngine;
 /// <summary>Starts the game as Program.Main does, on fresh saved data, and sends it the player loop's commands.</summary>
 public static class Play
 {
-	public static void Start(Action<string> prefs = null)
+	public static void Start()
 	{
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		SceneManager.SceneList.Clear();
-		Engine.Load(MainScene.Build);
-		Engine.Step();
+		Restart();
 	}
 
+	/// <summary>Starts the game again on the saved data that it has.</summary>
+	public static void Restart()
+	{
+		SceneManager.SceneList.Clear();
+		foreach (var list in new[] { "List_SoundAS", "List_MusicAS" }) // the game has one scene: its audio sources die only with a restart
+			((System.Collections.IList)typeof(AudioManager).GetField(list, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		Engine.Load(MainScene.Build);
+		Engine.Wait(0.5f);
+	}
+
+	/// <summary>The commands' output and the game's log meanwhile.</summary>
 	public static string Do(params string[] lines)
 	{
 		var output = new StringWriter();
-		foreach (var line in lines) Engine.Execute(line, output);
+		var console = Console.Out;
+		Console.SetOut(output);
+		try { foreach (var line in lines) Engine.Execute(line, output); }
+		finally { Console.SetOut(console); }
 		return output.ToString();
 	}
 
