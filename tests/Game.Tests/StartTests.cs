@@ -87,17 +87,22 @@ public class StartTests
 	}
 
 	[Fact]
-	public void TextsFollowTheLanguage()
+	public void TextsFollowTheLanguageOfTheGameSettings()
 	{
 		Play.Start();
+		var settings = DataManager.mGameSettings;
 		try
 		{
-			LanguageManager.Type = LanguageManager.LanguageType.英语;
+			settings.LanguageType = LanguageManager.LanguageType.英语;
+			LanguageManager.Init();
 			Assert.Contains("Start", Play.Screen());
 			Assert.DoesNotContain("开始游戏", Play.Screen());
+			settings.LanguageType = LanguageManager.LanguageType.自适配;
+			Application.systemLanguage = SystemLanguage.ChineseSimplified;
+			LanguageManager.Init();
+			Assert.Contains("开始游戏", Play.Screen());
 		}
-		finally { LanguageManager.Type = DataManager.mGameSettings.LanguageType; }
-		Assert.Contains("开始游戏", Play.Screen());
+		finally { settings.LanguageType = LanguageManager.LanguageType.中文; LanguageManager.Init(); }
 	}
 
 	[Fact]
