@@ -111,6 +111,7 @@ public class TaskPanel : MonoBehaviour
 			PlayerPrefs.SetInt("TaskCount" + (Task.TaskType)i, 0);
 		}
 		PlayerPrefs.SetInt("TotleTaskGet", 0);
+		PlayerPrefs.SetInt("TaskNewDay", System.DateTime.Now.Day);
 	}
 	public void Awake()
 	{

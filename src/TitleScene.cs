@@ -255,6 +255,7 @@ public class TitleScene : SceneCtrl
             SyncGamemodeState();
         });
         CheckAllShiyong();
+        StartCoroutine(WaitAdbtn());
     }
 
     IEnumerator WaitAdbtn()

@@ -187,8 +187,8 @@ namespace UnityEngine
 		public int value;
 		public static implicit operator int(LayerMask m) => m.value;
 		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-		/// <summary>Layer names by index (Unity's tag manager); 8 holds the buildings, 9 the happy-mode field.</summary>
-		public static string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Building", "FieldCollider" };
+		/// <summary>Layer names by index (Unity's tag manager); 8 holds the buildings, 9 the happy-mode field, 10 the normal and shoot modes' roles.</summary>
+		public static string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Building", "FieldCollider", "Role" };
 		public static int NameToLayer(string name) => Array.IndexOf(Names, name);
 		public static int GetMask(params string[] names)
 		{

@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics (PhysX): rigidbodies moved by velocity and gravity each fixed step, sphere/box colliders,
 // trigger and collision messages when colliders start, keep or stop overlapping, static floors and walls that stop
-// dynamic bodies, and Raycast against collider bounds.
+// dynamic bodies, layer pairs that ignore each other (the collision matrix), and Raycast against collider bounds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,10 +13,13 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public float mass = 1;
-		public bool useGravity = true, isKinematic;
+		public bool useGravity = true;
+		[SerializeField] bool kinematic;
+		/// <summary>A kinematic body is moved only by its transform: it keeps no velocity and forces don't move it.</summary>
+		public bool isKinematic { get => kinematic; set { kinematic = value; if (value) velocity = Vector3.zero; } }
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			velocity += force * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1);
+			if (!kinematic) velocity += force * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1);
 		}
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public void MovePosition(Vector3 position) => transform.position = position;
@@ -70,6 +73,8 @@ namespace UnityEngine
 		internal static Vector3? Separation(Shape a, Shape b)
 		{
 			const float skin = 0.01f;
+			Vector3 gap = b.center - a.center, reach = a.half + b.half;   // apart along an axis: no contact (cheap, most pairs)
+			if (Math.Abs(gap.x) > reach.x + skin || Math.Abs(gap.y) > reach.y + skin || Math.Abs(gap.z) > reach.z + skin) return null;
 			if (a.sphere && b.sphere)
 			{
 				Vector3 d = b.center - a.center; float pen = a.half.x + b.half.x - d.magnitude;
@@ -136,9 +141,29 @@ namespace UnityEngine
 	{
 		static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>();
+		static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();   // the layer collision matrix's unticked pairs
 
-		static List<Collider> Colliders() =>
-			World.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			var pair = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+			if (ignore) ignoredLayers.Add(pair); else ignoredLayers.Remove(pair);
+		}
+
+		static List<Collider> Colliders() => Active<Collider>().Where(c => c.enabled).ToList();
+
+		// the components of the active objects, breadth first from the roots (inactive subtrees skipped)
+		static List<T> Active<T>()
+		{
+			var found = new List<T>();
+			var queue = new Queue<GameObject>(World.roots.Where(g => !g.prefab && g.activeSelf));
+			while (queue.Count > 0)
+			{
+				var g = queue.Dequeue();
+				foreach (var c in g.components) if (c is T t) found.Add(t);
+				foreach (Transform child in g.transform) if (child.gameObject.activeSelf) queue.Enqueue(child.gameObject);
+			}
+			return found;
+		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
 		{
@@ -150,7 +175,7 @@ namespace UnityEngine
 
 		internal static void Step(float dt)
 		{
-			foreach (var rb in World.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToArray())
+			foreach (var rb in Active<Rigidbody>())
 			{
 				if (rb.isKinematic) continue;
 				if (rb.useGravity) rb.velocity += gravity * dt;
@@ -165,6 +190,8 @@ namespace UnityEngine
 				{
 					Collider a = colliders[i], b = colliders[j];
 					if (bodies[i] == bodies[j]) continue;   // same body, or both static: no contact reported, as in Unity
+					int la = a.gameObject.layer, lb = b.gameObject.layer;
+					if (ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb)))) continue;
 					if (!(Shape.Separation(shapes[i], shapes[j]) is Vector3 push)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					now[(a, b)] = trigger;

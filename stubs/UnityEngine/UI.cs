@@ -172,13 +172,23 @@ namespace UnityEngine
 		internal static string Read()
 		{
 			var sb = new StringBuilder();
-			foreach (var canvas in Canvases()) Write(canvas.gameObject, 0, sb);
+			foreach (var canvas in Canvases()) Write(canvas.gameObject, 0, sb, canvas);
 			return sb.ToString();
 		}
 
-		static bool Write(GameObject g, int depth, StringBuilder sb)
+		// what a script moved off the screen (as the name labels of the fallen) or shrank to nothing (as the kill banner) is not seen
+		static bool OffScreen(Transform t, Canvas canvas)
 		{
-			if (!g.activeInHierarchy || g.GetComponent<CanvasGroup>() is CanvasGroup cg && cg.enabled && cg.alpha <= 0) return false;
+			if (t.localScale.x == 0 || t.localScale.y == 0) return true;
+			var size = t is RectTransform rt ? rt.sizeDelta : Vector2.zero;
+			Vector3 s = t.lossyScale, p = t.position + Offset(canvas);
+			float w = size.x * Mathf.Abs(s.x) / 2, h = size.y * Mathf.Abs(s.y) / 2;
+			return p.x + w < 0 || p.x - w > Screen.width || p.y + h < 0 || p.y - h > Screen.height;
+		}
+
+		static bool Write(GameObject g, int depth, StringBuilder sb, Canvas canvas)
+		{
+			if (!g.activeInHierarchy || g.GetComponent<CanvasGroup>() is CanvasGroup cg && cg.enabled && cg.alpha <= 0 || OffScreen(g.transform, canvas)) return false;
 			var line = new StringBuilder(new string(' ', depth * 2)).Append(g.name);
 			bool shows = false;
 			foreach (var c in g.components)
@@ -197,7 +207,7 @@ namespace UnityEngine
 			int mark = sb.Length;
 			sb.Append(line).Append('\n');
 			bool any = false;
-			foreach (Transform c in g.transform) any |= Write(c.gameObject, depth + 1, sb);
+			foreach (Transform c in g.transform) any |= Write(c.gameObject, depth + 1, sb, canvas);
 			if (!shows && !any) { sb.Length = mark; return false; }
 			return true;
 		}

@@ -18,8 +18,12 @@ public static class Play
 	public static void Restart()
 	{
 		SceneManager.SceneList.Clear();
+		GameCtrl.ListPlayers.Clear(); // filled by GameCtrl.Start, never emptied
 		foreach (var list in new[] { "List_SoundAS", "List_MusicAS" }) // the game has one scene: its audio sources die only with a restart
 			((System.Collections.IList)typeof(AudioManager).GetField(list, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		foreach (var state in typeof(StateManager).GetFields(BindingFlags.Public | BindingFlags.Static)) // the states are static: the old scene's subscriptions go with it
+			foreach (var f in typeof(StateManager.State).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)) if (f.FieldType == typeof(UniRx.Subject<UniRx.Unit>)) f.SetValue(state.GetValue(null), new UniRx.Subject<UniRx.Unit>());
+		GameScene.ListPlayers.Clear(); GameCtrl.isStart = false; // the rounds' other statics: the ranking's players of the old scene, a round left running
 		Engine.Load(MainScene.Build);
 		Engine.Wait(0.5f);
 	}

@@ -409,6 +409,7 @@ public class Player : MonoBehaviour
                 {
                     BeKilled(player);
                     GameScene.instance.ShowKillInfo(player.mName, mName);
+                    if (!player.isOpponent) GameCtrl.KillCount++;   // 主角是吃的一方（被吃者先收到触发）
                 }
 
             }

@@ -15,8 +15,10 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
     [SerializeField] private int                  playerNum      = 6;
     [SerializeField] private BallHolderController enemyPrefab;
     [SerializeField] private float                spawnRadius    = 5f;
-    // 雪玉が投げられる大きさの時、物理フレームごとに投げる確率
-    [SerializeField] private float                enemyShootRate = 0.01f;
+    // 敵は雪玉を enemyShootSize まで転がしてから、正面 (enemyAimAngle 度以内) に相手がいる時、物理フレームごとにこの確率で投げる
+    [SerializeField] private float                enemyShootSize = 1.5f;
+    [SerializeField] private float                enemyShootRate = 0.2f;
+    [SerializeField] private float                enemyAimAngle  = 15f;
     [SerializeField] private List<NameAnchor>     nameAnchors     = new List<NameAnchor>();
     [SerializeField] private List<DirectionGuide> directionGuides = new List<DirectionGuide>();
 
@@ -55,8 +57,14 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
             .Subscribe(_ => DriveEnemies()).AddTo(this);
 
         StateManager.Game.OnFixedUpdate.Subscribe(_ => directionGuides.ForEach(g => g.UpdatePosition())).AddTo(this);
+        // 矢印は試合の間だけ (画面の外へ)、名前は結果の画面が開くまで
+        StateManager.Game.OnEnd.Subscribe(_ => directionGuides.ForEach(g => g.transform.position = Vector3.one * -10000f)).AddTo(this);
 
-        StateManager.Result.OnStart.Subscribe(_ => SceneManager.instance.ChangeTo(SceneManager.SceneName.Finish)).AddTo(this);
+        StateManager.Result.OnStart.Subscribe(_ =>
+        {
+            nameAnchors.ForEach(a => a.gameObject.SetActive(false));
+            SceneManager.instance.ChangeTo(SceneManager.SceneName.Finish);
+        }).AddTo(this);
 
         // タイトルに戻ったら次の試合の敵を用意する
         StateManager.Back.OnStart.Subscribe(_ => SpawnEnemies()).AddTo(this);
@@ -102,7 +110,11 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
 
         var all = new List<BallHolderController> { Player };
         all.AddRange(enemies);
-        for (var i = 0; i < nameAnchors.Count && i < all.Count; i++) nameAnchors[i].SetPlayer(all[i]);
+        for (var i = 0; i < nameAnchors.Count && i < all.Count; i++)
+        {
+            nameAnchors[i].gameObject.SetActive(true);
+            nameAnchors[i].SetPlayer(all[i]);
+        }
         for (var i = 0; i < directionGuides.Count && i < enemies.Count; i++) directionGuides[i].Init(enemies[i], enemies[i].mColor);
     }
 
@@ -120,8 +132,16 @@ public class GameRuleController : SingletonMonoBehaviour<GameRuleController>
             if (enemy.isDead || !enemy.gameObject.activeInHierarchy) continue;
 
             enemy._FixedUpdate();
-            if (!enemy.CanShoot() && Random.value < enemyShootRate) enemy.Shoot();
+            if (enemy.heldBall != null && enemy.heldBall.Size >= enemyShootSize && Aims(enemy) && Random.value < enemyShootRate) enemy.Shoot();
         }
+    }
+
+    // 水平に見て正面に生きている相手がいる
+    private bool Aims(BallHolderController shooter)
+    {
+        var forward = Vector3.Scale(shooter.transform.forward, new Vector3(1, 0, 1));
+        return enemies.Concat(new[] { Player }).Any(p => p != shooter && !p.isDead &&
+            Vector3.Angle(forward, Vector3.Scale(p.transform.position - shooter.transform.position, new Vector3(1, 0, 1))) < enemyAimAngle);
     }
 
     private void OnDead(BallHolderController dead)
