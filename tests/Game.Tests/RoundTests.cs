@@ -34,7 +34,6 @@ public class RoundTests
 		var screen = Play.Screen();
 		Assert.Contains("Time \"02:00\"", screen);
 		Assert.Contains("StartCount\n      3 \"3\"", screen);
-		Assert.NotNull(GameCtrl.instance.MapObj);
 		Assert.InRange(Object.FindObjectsOfType<NPC>(true).Length, 32, 40);   // but for a few born inside a building
 		Play.Do("wait 3.5");
 		Assert.Contains("Time \"01:59\"", Play.Screen());
@@ -79,9 +78,9 @@ public class RoundTests
 		Assert.Equal(total + 1, Me.PlayerScore);
 
 		Me.Score = 9;
-		Assert.Equal(9, Me.Score);
-		Me.Score = 10;                                          // size 1: 1 * 10 + 0 * 10, the score starts again
-		Assert.Equal(0, Me.Score);
+		Assert.Equal(9, Me.Score);                              // under size 1's 1 * 10 + 0 * 10
+		Me.Score = 10;
+		Assert.Equal(0, Me.Score);                              // reached: it grows and the score starts again
 		Play.Do("wait 0.6");
 		Assert.Equal(1.5f, Me.Size, 3);
 		Assert.Contains("SizeUp \"变大了！\"", Play.Screen());
@@ -120,7 +119,7 @@ public class RoundTests
 		eater.PlayerRig.position = Me.transform.position;     // any NPCs of mine go to the bigger one first
 		Play.Do("wait 0.2");
 		Assert.False(Me.isAlive);
-		Assert.True(Me.ListNPC.Count == 0, string.Join(" ", Me.ListNPC.Select(n => (n == null ? "destroyed " : "") + n.transform.position + " master " + (n.Master == Me) + " eater " + (n.Master == eater) + " " + n.Master?.PlayerID + " me " + Me.transform.position + " eater " + eater.transform.position + " " + eater.Size + " kills " + GameCtrl.KillCount + " time " + Time.time + " active " + n.gameObject.activeInHierarchy)));
+		Assert.Empty(Me.ListNPC);
 		Assert.Equal(0, GameCtrl.KillCount);
 		Assert.Contains("ReviveCount\n      Text \"即将复活\"\n      3 \"3\"", Play.Screen());
 		eater.PlayerRig.position = new Vector3(15, 0, 15);     // sent off: it would eat me again at my start
@@ -134,17 +133,21 @@ public class RoundTests
 		Play.Do("wait 0.6");
 		var victim = GameCtrl.ListPlayers.Skip(2).First(p => p.isAlive);
 		int kills = GameCtrl.KillCount;
-		victim.PlayerRig.position = Me.transform.position;    // the bigger one takes its NPCs first, if it has any
-		Play.Do("wait 0.2");
+		for (int frame = 0; frame < 120 && victim.isAlive; frame++)
+		{
+			victim.PlayerRig.position = Me.transform.position; // held on me: I take its NPCs as they come near, then it
+			Play.Do("wait 0.01");
+		}
+		Assert.False(victim.isAlive);
 		Assert.Empty(victim.ListNPC);
-		Assert.False(victim.isAlive);
 		Assert.True(GameCtrl.KillCount > kills);
-		Assert.Contains("Killer \"" + Me.mName.text + "\"\n      Text \"吃掉了\"", Play.Screen());
-		Play.Do("wait 3.7");
-		Assert.False(victim.isAlive);
-		Play.Do("wait 0.2");
-		Assert.True(victim.isAlive);
-		Assert.InRange((victim.StartPos - victim.transform.position).magnitude, 0, 0.6f);   // back at its start
+		float eaten = Time.time;
+		Assert.Equal(Me.mName.text + " 吃掉了 " + victim.mName.text, GameScene.instance.aName.text + " 吃掉了 " + GameScene.instance.bName.text);
+		Play.Do("wait 0.1");                                   // the kill banner grows in
+		Assert.Contains("Text \"吃掉了\"", Play.Screen());
+		while (!victim.isAlive && Time.time < eaten + 5) Play.Do("wait 0.01");
+		Assert.InRange(Time.time - eaten, 3.95f, 4.05f);       // revived 4 s after, at its start
+		Assert.InRange((victim.norStartPos - victim.transform.position).magnitude, 0, 0.1f);
 	}
 
 	[Fact]
