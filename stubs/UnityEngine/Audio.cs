@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		/// <summary>Seconds; placeholder clips last one second.</summary>
 		public float length = 1;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-			new AudioClip { name = name, length = (float)lengthSamples / frequency };
 	}
 
 	public class AudioSource : Behaviour

@@ -132,9 +132,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
-		public Vector3 relativeVelocity { get; internal set; }
 	}
 
 	public static class Physics
@@ -229,9 +226,8 @@ namespace UnityEngine
 			}
 			else
 			{
-				Vector3 va = a.attachedRigidbody?.velocity ?? Vector3.zero, vb = b.attachedRigidbody?.velocity ?? Vector3.zero;
-				Send(a, "OnCollision" + phase, new Collision { collider = b, relativeVelocity = vb - va });
-				Send(b, "OnCollision" + phase, new Collision { collider = a, relativeVelocity = va - vb });
+				Send(a, "OnCollision" + phase, new Collision { collider = b });
+				Send(b, "OnCollision" + phase, new Collision { collider = a });
 			}
 		}
 

@@ -59,12 +59,7 @@ namespace UnityEngine
 				case "type" when parts.Length >= 2:
 					var field = FindByPath(parts[1])?.GetComponent<InputField>();
 					if (field == null) output.WriteLine($"no input field at {parts[1]}");
-					else
-					{
-						field.text = Rest(2);
-						World.Guard(() => field.onValueChanged.Invoke(field.text));
-						World.Guard(() => field.onEndEdit.Invoke(field.text));
-					}
+					else field.text = Rest(2);
 					Step();
 					break;
 				case "send" when parts.Length >= 3:

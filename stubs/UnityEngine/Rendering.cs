@@ -81,10 +81,8 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
-		public void Clear() { }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	/// <summary>Keeps the parameters the scripts set.</summary>
@@ -93,7 +91,6 @@ namespace UnityEngine
 		readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 		public void SetFloat(string name, float value) => parameters[name] = value;
 		public void SetInteger(string name, int value) => parameters[name] = value;
-		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? v : 0;
 	}
 
 	/// <summary>A perspective camera looking along its forward axis.</summary>

@@ -11,7 +11,6 @@ using UnityEngine.UI;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	[Serializable]
 	public class UnityEvent
@@ -19,14 +18,6 @@ namespace UnityEngine.Events
 		[SerializeField] List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
 		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0>
-	{
-		[SerializeField] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void Invoke(T0 arg) { foreach (var c in calls.ToArray()) c(arg); }
 	}
 }
 
@@ -84,15 +75,12 @@ namespace UnityEngine.UI
 	public class Slider : Selectable
 	{
 		[SerializeField] float m_Value;
-		public float minValue = 0, maxValue = 1;
-		public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, minValue, maxValue); }
+		public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
 	}
 
 	public class InputField : Selectable
 	{
 		public string text = "";
-		public Events.UnityEvent<string> onValueChanged = new Events.UnityEvent<string>();
-		public Events.UnityEvent<string> onEndEdit = new Events.UnityEvent<string>();
 	}
 }
 

@@ -17,11 +17,9 @@ namespace VELMENEX.ADS
 	public static class Api
 	{
 		public static bool Fill = true;                              // an ad is ready to show
-		public static readonly List<string> Shown = new List<string>(); // every ad request, in order
 
 		static void Note(string what)
 		{
-			Shown.Add(what);
 			Debug.Log("VELMENEX.ADS " + what);
 		}
 

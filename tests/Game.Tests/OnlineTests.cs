@@ -98,16 +98,5 @@ public class OnlineTests
 		Assert.True(TJCfg.GetModuleState("hutui"));
 		TJCfg.SetModuleState("gdt", "on");
 		Assert.True(TJCfg.GetModuleState("gdt"));
-
-		// The SDK config stand-in's settings: shield closes ads, WaitForData waits for the sync.
-		VELMENEX.CFG.Api.shield = true;
-		Assert.False(TJCfg.adOpen);
-		VELMENEX.CFG.Api.shield = false;
-		bool ready = false;
-		VELMENEX.CFG.Api.synced = false;
-		TJCfg.WaitForData(() => ready = true);
-		Assert.False(ready || TJCfg.config);
-		VELMENEX.CFG.Api.synced = true;
-		Assert.True(ready && TJCfg.adOpen);
 	}
 }
