@@ -1,6 +1,5 @@
 // Stand-in for the VELMENEX SDK (ads): ads are there while Fill is on; a rewarded ad is watched to its end on the next frame.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace VELMENEX.ADS

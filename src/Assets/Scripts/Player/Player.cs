@@ -467,6 +467,7 @@ public class Player : MonoBehaviour
                 {
                     BeKilled(player);
                     GameScene.instance.ShowKillInfo(player.mName, mName);
+                    if (!player.isOpponent) GameCtrl.KillCount++;
                     return;
                 }
             }
