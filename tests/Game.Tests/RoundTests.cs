@@ -204,7 +204,7 @@ public class RoundTests
 	}
 
 	[Fact]
-	public void FinishScreenShowsRankScoreKillsCoinsAndExpAndCountsFirstPlacesAndTasks()
+	public void FinishScreenShowsRankScoreKillsCoinsAndExpAndCountsFirstPlacesTasksAndTheBestScore()
 	{
 		Play.Start();
 		PlayerPrefs.SetInt("exp", 45);                         // level 1 needs 40 + 10 * 1
@@ -233,12 +233,14 @@ public class RoundTests
 		Assert.Equal(SceneManager.SceneName.Title, SceneManager.CurrentScene);
 		int coins = GameCtrl.instance.coin;
 		StartRound("StartGame");
+		Me.PlayerScore = 20;                                    // lower than the first round's 30
 		EndRoundAfter(1);
 		int paid = int.Parse(GameObject.Find("Canvas/Finish/AddCoin").GetComponent<UnityEngine.UI.Text>().text.TrimStart('+'));
 		Assert.Equal(coins + 3 * paid, GameCtrl.instance.coin);
 		Assert.Equal(2, PlayerPrefs.GetInt("TaskCountnormalplay2"));
 		Play.Do("send Canvas/Finish ChangeToTitle 1", "wait 1.5");
 		Assert.Contains("开始游戏", Play.Screen());
+		Assert.Contains("最高分：30", Play.Screen());            // the best score, not the last
 		Assert.Equal(1, Object.FindObjectOfType<FinishScene>(true).adCoinNum);
 	}
 

@@ -94,6 +94,7 @@ public class FinishScene : SceneCtrl {
             } else {
                 Score.text = ScoreManager.Instance.KillPerOneGame.ToString();
             }
+            if (int.Parse(Score.text) > PlayerPrefs.GetInt("MaxScore")) PlayerPrefs.SetInt("MaxScore", int.Parse(Score.text));
 
             if (GameCtrl.instance.GameMode == GameMode.normal) {
                 KillCount.text = "+" + GameCtrl.KillCount.ToString();

@@ -467,7 +467,6 @@ public class Player : MonoBehaviour
                 {
                     BeKilled(player);
                     GameScene.instance.ShowKillInfo(player.mName, mName);
-                    if (!player.isOpponent) GameCtrl.KillCount++;
                     return;
                 }
             }
