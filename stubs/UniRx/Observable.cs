@@ -52,9 +52,6 @@ namespace UniRx
         readonly Subject<T> changed = new Subject<T>();
         T value;
 
-        public ReactiveProperty() { }
-        public ReactiveProperty(T initialValue) { value = initialValue; }
-
         public T Value
         {
             get => value;

@@ -34,7 +34,6 @@ namespace UnityEngine
 			}
 			set { dataPath = value; Directory.CreateDirectory(value); PlayerPrefs.Reload(); }
 		}
-		public static void Quit() { Debug.Log("[quit]"); Engine.QuitRequested = true; }
 		public static void OpenURL(string url) => Debug.Log("[open url] " + url);
 	}
 

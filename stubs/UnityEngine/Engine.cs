@@ -13,7 +13,7 @@ namespace UnityEngine
 		public static event Action Ticked;
 		/// <summary>Exceptions caught in callbacks since the last Load (each is logged, the loop goes on).</summary>
 		public static int ExceptionCount;
-		/// <summary>Set by Application.Quit; ends Run.</summary>
+		/// <summary>Set by the SDK's Quit; ends Run.</summary>
 		public static bool QuitRequested;
 		internal static bool loading;
 

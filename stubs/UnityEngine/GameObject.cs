@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GameObject, Component and Behaviour (Unity's engine): components, activation, Find, tags, layers, SendMessage.
+// Stand-in for UnityEngine.GameObject, Component and Behaviour (Unity's engine): components, activation, Find, tags, layers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,7 +67,6 @@ namespace UnityEngine
 			{
 				// an overlay canvas covers the screen: a UI object's world position is its screen position
 				rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
-				rt.sizeDelta = new Vector2(Screen.width, Screen.height);
 			}
 			if (c is MonoBehaviour b) World.Refresh(b);
 			return c;
@@ -98,20 +97,9 @@ namespace UnityEngine
 			return default;
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			foreach (var b in components.OfType<MonoBehaviour>().ToArray())
-				any |= World.CallByName(b, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError($"SendMessage {methodName} has no receiver on {name}");
-		}
-
 		/// <summary>Active object by name or by path "A/B/C", searched breadth-first from the scene's roots.</summary>
 		public static GameObject Find(string path) => World.Find(path, false);
 	}
-
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Component : Object
 	{
@@ -119,14 +107,12 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go?.transform;
 		public override string name { get => go?.name; set { if (go != null) go.name = value; } }
-		public string tag { get => go.tag; set => go.tag = value; }
 		public bool CompareTag(string t) => go.CompareTag(t);
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
 	}
 
 	public class Behaviour : Component

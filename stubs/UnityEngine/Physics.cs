@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics (PhysX): rigidbodies moved by velocity and gravity each fixed step, sphere/box colliders,
 // trigger and collision messages when colliders start, keep or stop overlapping, static floors and walls that stop
-// dynamic bodies, layer pairs that ignore each other (the collision matrix), and Raycast against collider bounds.
+// dynamic bodies, friction at solid contacts, dynamic bodies pushing each other apart by their masses, layer pairs that
+// ignore each other (the collision matrix), and Raycast against collider bounds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -193,10 +194,12 @@ namespace UnityEngine
 					bool trigger = a.isTrigger || b.isTrigger;
 					now[(a, b)] = trigger;
 					if (trigger) continue;
-					// a dynamic body stops at a static or kinematic collider
+					// a dynamic body stops at a static or kinematic collider; two dynamic bodies push each other apart, the lighter
+					// the more (half each at equal mass)
 					bool da = bodies[i] != null && !bodies[i].isKinematic, db = bodies[j] != null && !bodies[j].isKinematic;
-					if (db && !da) Separate(bodies[j], push);
-					else if (da && !db) Separate(bodies[i], -push);
+					float toJ = !da ? 1 : !db ? 0 : bodies[i].mass / (bodies[i].mass + bodies[j].mass);
+					if (db) Separate(bodies[j], push * toJ, dt);
+					if (da) Separate(bodies[i], -push * (1 - toJ), dt);
 				}
 			var before = touching;
 			touching = now;
@@ -209,12 +212,16 @@ namespace UnityEngine
 
 		static bool Live(Collider c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
 
-		static void Separate(Rigidbody rb, Vector3 push)
+		// out of the surface, no velocity into it, and the sideways velocity slowed by the default material's friction (0.6)
+		static void Separate(Rigidbody rb, Vector3 push, float dt)
 		{
 			if (push.sqrMagnitude < 1e-12f) return;
 			rb.transform.position += push;
 			Vector3 n = push.normalized; float into = Vector3.Dot(rb.velocity, n);
 			if (into < 0) rb.velocity -= n * into;
+			Vector3 side = rb.velocity - n * Vector3.Dot(rb.velocity, n);
+			float speed = side.magnitude;
+			if (speed > 0) rb.velocity -= side * (Math.Min(speed, 0.6f * -gravity.y * dt) / speed);
 		}
 
 		static void Notify(Collider a, Collider b, bool trigger, string phase)

@@ -16,7 +16,7 @@ namespace UnityEngine
 		/// <summary>The active UI under each canvas, one object a line, indented by depth.</summary>
 		public static string ReadScreen() => UIView.Read();
 
-		/// <summary>Commands line by line until quit, Application.Quit or the end of input.</summary>
+		/// <summary>Commands line by line until quit, the SDK's Quit or the end of input.</summary>
 		public static void Run(TextReader input, TextWriter output)
 		{
 			string line;

@@ -54,7 +54,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		[SerializeField] Material shared;
 		bool own;
 		/// <summary>This renderer's own material (a copy of the shared one, made on first use, as in Unity).</summary>
@@ -97,8 +96,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60;
-		/// <summary>The first enabled camera tagged MainCamera.</summary>
-		public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{
 			Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);

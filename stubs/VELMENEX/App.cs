@@ -1,6 +1,5 @@
 // Stand-in for the VELMENEX SDK (online config and app): config synced, ads not shielded, channel from VELMENEX_CHANNEL.
 using System;
-using System.Collections.Generic;
 
 namespace VELMENEX.CFG
 {
@@ -8,30 +7,10 @@ namespace VELMENEX.CFG
 	{
 		public static bool shield = false;   // the server shields ads (TJCfg.adOpen is its opposite)
 
-		static bool isSynced = true;
-		static readonly List<Action> waiting = new List<Action>();
+		public static bool synced { get; } = true;
 
-		// A test may set it false; the actions waiting for the config run when it is set true again.
-		public static bool synced
-		{
-			get { return isSynced; }
-			set
-			{
-				isSynced = value;
-				while (isSynced && waiting.Count > 0)
-				{
-					var action = waiting[0];
-					waiting.RemoveAt(0);
-					action?.Invoke();
-				}
-			}
-		}
-
-		public static void WaitSync(Action action)
-		{
-			waiting.Add(action);
-			synced = isSynced;
-		}
+		// the config is synced: the action runs now
+		public static void WaitSync(Action action) => action?.Invoke();
 	}
 }
 

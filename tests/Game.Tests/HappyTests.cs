@@ -109,7 +109,7 @@ public class HappyTests
 		Assert.Contains("▲\\n" + Rule.ActiveEnemies[0].PlayerName, Play.Do("wait 0.1", "screen"));   // DirectionGuide points off the screen
 		Until(StateManager.Success, 3);
 		Assert.Same(Me, winner);
-		var screen = Play.Screen();
+		var screen = Play.Do("wait 0.2", "screen");                   // the header fades in
 		Assert.Contains("胜利！", screen);
 		Assert.DoesNotContain("▲", screen);
 		Assert.True(Me.transform.Find("Crown").gameObject.activeSelf);
@@ -157,6 +157,7 @@ public class HappyTests
 		Assert.Equal(2, crashes);
 		Assert.All(balls, b => Assert.False(b.gameObject.activeSelf));
 		Assert.All(new[] { e[0], e[1] }, p => Assert.True(Vector3.Scale(p.GetComponent<Rigidbody>().velocity, new Vector3(1, 0, 1)).magnitude < 0.1f));
+		Face(e[0], new Vector3(-4, 0, -4), new Vector3(-8, 0, -8)); Face(e[1], new Vector3(-4, 0, 4), new Vector3(-8, 0, 8));   // out of the way, facing away: no aim at the player
 
 		// the player's shot blows an enemy away (blow effect); its fall is the player's kill
 		Face(e[2], me + fwd * 4, me + fwd * 8);
@@ -170,10 +171,16 @@ public class HappyTests
 		Assert.Equal((1, 1, 1), (ScoreManager.Instance.KillPerOneGame, ScoreManager.Instance.TotalKillCount, Me.killCount));
 		Assert.True(Now(StateManager.Game));
 
-		// players that touch push each other apart
+		// players that touch push each other apart; the ground's friction stops the bumped player on the field
+		me = Me.transform.position;
 		Face(e[1], me + Vector3.right * 0.8f, me);
 		Play.Do("wait 0.05");
-		Assert.True(Me.GetComponent<Rigidbody>().velocity.x < -1 && e[1].GetComponent<Rigidbody>().velocity.x > 1);
+		var body = Me.GetComponent<Rigidbody>();
+		Assert.True(body.velocity.x < -1 && e[1].GetComponent<Rigidbody>().velocity.x > 1);
+		Face(e[1], new Vector3(-4, 0, 4), new Vector3(-8, 0, 8));
+		Play.Do("wait 2");
+		Assert.Equal(Vector3.zero, body.velocity);
+		Assert.True(Mathf.Abs(Me.transform.position.x) < 9 && Mathf.Abs(Me.transform.position.z) < 9 && !Me.isDead);
 	}
 
 	[Fact]
@@ -186,21 +193,26 @@ public class HappyTests
 		var e = Rule.ActiveEnemies;
 		for (int i = 1; i < e.Count; i++) Drop(e[i]);                   // one enemy is left: it can't win the match for the player
 		// an enemy's shot in the back pushes the player off (vibration) and breaks its ball
-		Face(e[0], -3 * Me.transform.forward, Vector3.zero);
+		Vector3 me = Me.transform.position = 4 * Me.transform.forward;   // nearer the edge: the ground's friction stops a slide
+		Face(e[0], me - 3 * Me.transform.forward, me);
 		Play.Do("wait 0.01");
-		Face(e[0], e[0].transform.position, Vector3.zero);
+		Face(e[0], e[0].transform.position, me);
 		e[0].Shoot();
 		Assert.Contains("[vibrate]", Play.Do("wait 0.3"));
 		Assert.True(Me.GetComponent<Rigidbody>().velocity.magnitude > 5);
 		Assert.Same(e[0], Me.lastBlowPlayer);
 		Assert.Null(Me.heldBall);
-		Play.Do("wait 2");
+		Vector3? landed = null;
+		void Wait(float seconds)                                       // the last enemy held away from the landing, on the field, aiming away
+		{
+			for (float t = 0; t < seconds && landed == null; t += 0.1f) { Face(e[0], new Vector3(-4, 0, 4), new Vector3(-8, 0, 8)); Play.Do("wait 0.1"); }
+		}
+		Wait(2);
 		Assert.True(Me.transform.Find("RescueArm").gameObject.activeSelf);   // lifted back to the field
 		Assert.Equal(0, Me.LifeCount);
 		Assert.False(Me.isDead);
-		Vector3? landed = null;
 		Me.OnLanding += () => landed = landed ?? Me.transform.position;
-		for (float t = 0; t < 5 && landed == null; t += 0.1f) Play.Do("wait 0.1");
+		Wait(5);
 		Assert.True(landed?.magnitude < 0.1f, "back on the field: " + landed);
 		Assert.False(Me.transform.Find("RescueArm").gameObject.activeSelf);
 		Drop(Me);

@@ -79,7 +79,7 @@ public class OnlineTests
 	class OnlineParams { public int reward = 10; public string notice = "无"; public bool gift; }
 
 	[Fact]
-	public void TJCfgReadsOnlineParamsAndModuleStates()
+	public void TJCfgReadsOnlineParams()
 	{
 		Play.Start();
 		TJCfg.onlineParam = "[{\"key\":\"reward\",\"value\":\"50\"},{\"key\":\"notice\",\"value\":\"新皮肤\"},{\"key\":\"gift\",\"value\":true}]";
@@ -91,12 +91,5 @@ public class OnlineTests
 			p = TJCfg.GetOnlineParam<OnlineParams>();
 			Assert.Equal((10, "无", false), (p.reward, p.notice, p.gift));
 		}
-
-		Assert.True(TJCfg.GetModuleState(TJCfg.ModuleType.gdt));
-		TJCfg.SetModuleState("gdt", "off");
-		Assert.False(TJCfg.GetModuleState(TJCfg.ModuleType.gdt));
-		Assert.True(TJCfg.GetModuleState("hutui"));
-		TJCfg.SetModuleState("gdt", "on");
-		Assert.True(TJCfg.GetModuleState("gdt"));
 	}
 }

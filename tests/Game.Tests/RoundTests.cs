@@ -34,20 +34,22 @@ public class RoundTests
 		var screen = Play.Screen();
 		Assert.Contains("Time \"02:00\"", screen);
 		Assert.Contains("StartCount\n      3 \"3\"", screen);
-		Assert.InRange(Object.FindObjectsOfType<NPC>(true).Length, 32, 40);   // but for a few born inside a building
+		Assert.InRange(Object.FindObjectsOfType<NPC>(true).Length, 28, 46);   // 40, but for a few born in (or pushed into) a building, and the opponents' bonus when the player gathers one
 		Play.Do("wait 3.5");
 		Assert.Contains("Time \"01:59\"", Play.Screen());
+		Assert.Contains(GameScene.instance.ArrayArrow, a => a.gameObject.activeSelf);                  // opponents off the screen: their arrows at its edge
+		Assert.All(GameScene.instance.ArrayArrow.Where(a => a.gameObject.activeSelf), a => Assert.True(Mathf.Abs(a.localPosition.x) <= Screen.width / 2f && Mathf.Abs(a.localPosition.y) <= Screen.height / 2f, a.localPosition.ToString()));
 
 		var from = Me.transform.position;
+		foreach (var n in Object.FindObjectsOfType<NPC>())            // none in the way east (the body would push them on to the wall)
+			if (n.transform.position.x > from.x - 1 && Mathf.Abs(n.transform.position.z - from.z) < 2) n.transform.position -= Vector3.right * (n.transform.position.x - from.x + 2) * 2;
 		Play.Do("touch 540 960", "drag 740 960", "wait 1");
 		Assert.InRange(Me.transform.position.x - from.x, 2.5f, 3.5f);   // 3 a second, to the right
 		Play.Do("wait 6");
 		Assert.InRange(Me.transform.position.x, 19f, 19.5f);           // the east wall (20 - 0.5) stops the body
 		Assert.Equal("ApcShader/OcclusionTransparent", GameCtrl.instance.MapObj.transform.Find("WallE").GetComponent<Renderer>().material.shader.name);
 		Play.Do("release", "wait 1.5");
-		from = Me.transform.position;
-		Play.Do("wait 0.5");
-		Assert.Equal(from, Me.transform.position);
+		Assert.Equal(Vector3.zero, Me.PlayerRig.velocity);               // stopped (its NPCs may still jostle it)
 		Assert.DoesNotContain("按住屏幕并拖动来移动", Play.Screen());   // the hint faded with the first move
 
 		Me.PlayerScore = 30;
@@ -133,9 +135,10 @@ public class RoundTests
 		Play.Do("wait 0.6");
 		var victim = GameCtrl.ListPlayers.Skip(2).First(p => p.isAlive);
 		int kills = GameCtrl.KillCount;
+		var spot = Me.transform.position;
 		for (int frame = 0; frame < 120 && victim.isAlive; frame++)
 		{
-			victim.PlayerRig.position = Me.transform.position; // held on me: I take its NPCs as they come near, then it
+			Me.PlayerRig.position = victim.PlayerRig.position = spot;   // held on me (both held: the bodies push apart): I take its NPCs as they come near, then it
 			Play.Do("wait 0.01");
 		}
 		Assert.False(victim.isAlive);

@@ -15,13 +15,8 @@ namespace HyperCasual.Vibration
             NotificationFailure,
         }
 
-        [SerializeField] private bool enableVibration = true;
-        // これより弱い振動は鳴らさない (Android の振動は一種類しかない)
-        [SerializeField] private VibrationType minimumType = VibrationType.ImpactLight;
-
         public void Vibrate(VibrationType type)
         {
-            if (!enableVibration || type < minimumType) return;
             Handheld.Vibrate();
         }
     }

@@ -10,8 +10,8 @@ namespace HyperCasual.User.AchievementSystem
     {
         private readonly string key;
         private readonly Func<bool> achievingFunc;
-        private Func<float> ratioFunc = () => 0f;
-        private Func<string> ratioTextFunc = () => string.Empty;
+        private Func<float> ratioFunc;
+        private Func<string> ratioTextFunc;
         private event Action<Achievement> onAchieved;
 
         public Achievement(string key, string title, Func<bool> achievingFunc)
@@ -26,17 +26,6 @@ namespace HyperCasual.User.AchievementSystem
         public bool IsAchieved
         {
             get { return PlayerPrefs.GetInt(key, 0) == 1; }
-        }
-
-        // 進捗 (0..1) とその表示
-        public float Ratio
-        {
-            get { return IsAchieved ? 1f : Mathf.Clamp01(ratioFunc()); }
-        }
-
-        public string RatioText
-        {
-            get { return ratioTextFunc(); }
         }
 
         public void TryAchieving()
