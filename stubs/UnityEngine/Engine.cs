@@ -127,17 +127,33 @@ namespace UnityEngine
 			foreach (Transform c in g.transform) foreach (var d in Walk(c.gameObject)) yield return d;
 		}
 
-		internal static GameObject Find(string path, bool includeInactive)
+		/// <summary>The active object at the path; with firstOfName, a step without "#n" is the first of its name (as the screen shows it).</summary>
+		internal static GameObject Find(string path, bool firstOfName = false)
 		{
 			var parts = path.Trim('/').Split('/');
 			foreach (var g in SceneObjects())
 			{
-				if (!includeInactive && !g.activeInHierarchy || g.name != parts[^1]) continue;
+				if (!g.activeInHierarchy || !Named(g, parts[^1], firstOfName)) continue;
 				var t = g.transform; int i = parts.Length - 1;
-				while (i > 0 && t.parent != null && t.parent.name == parts[i - 1]) { t = t.parent; i--; }
+				while (i > 0 && t.parent != null && Named(t.parent.gameObject, parts[i - 1], firstOfName)) { t = t.parent; i--; }
 				if (i == 0 && (!path.StartsWith("/") || t.parent == null)) return g;
 			}
 			return null;
+		}
+
+		// a path step "name#n" is the n-th of the siblings of that name
+		static bool Named(GameObject g, string step, bool firstOfName)
+		{
+			int hash = step.LastIndexOf('#');
+			if (hash < 0 || !int.TryParse(step.Substring(hash + 1), out int n)) return g.name == step && (!firstOfName || Twin(g) == 1);
+			return g.name == step.Substring(0, hash) && Twin(g) == n;
+		}
+
+		/// <summary>1 + the siblings of the same name before it.</summary>
+		internal static int Twin(GameObject g)
+		{
+			var siblings = g.transform.parent != null ? g.transform.parent.children.Select(t => t.gameObject) : roots.Where(r => !r.prefab);
+			return siblings.TakeWhile(s => s != g).Count(s => s.name == g.name) + 1;
 		}
 
 		// ---- lifecycle ----

@@ -98,7 +98,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Active object by name or by path "A/B/C", searched breadth-first from the scene's roots.</summary>
-		public static GameObject Find(string path) => World.Find(path, false);
+		public static GameObject Find(string path) => World.Find(path);
 	}
 
 	public class Component : Object

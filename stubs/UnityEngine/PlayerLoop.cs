@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	public static partial class Engine
 	{
-		const string Usage = "commands: send <path> <Method> [arg] | type <path> <text> | touch <x> <y> | drag <x> <y> | release | key <KeyCode> | wait <seconds> | screen | quit";
+		const string Usage = "commands: click <path> | send <path> <Method> [arg] | type <path> <text> | touch <x> <y> | drag <x> <y> | release | key <KeyCode> | wait <seconds> | screen | quit";
 
 		/// <summary>The active UI under each canvas, one object a line, indented by depth.</summary>
 		public static string ReadScreen() => UIView.Read();
@@ -62,6 +62,13 @@ namespace UnityEngine
 					else field.text = Rest(2);
 					Step();
 					break;
+				case "click" when parts.Length == 2:
+					// a tap on a button that the player sees: active in the hierarchy and enabled, through its onClick (the scene's wiring)
+					var button = FindByPath(parts[1])?.GetComponent<Button>();
+					if (button == null || !button.isActiveAndEnabled) { output.WriteLine($"no button to press at {parts[1]}"); break; }
+					button.OnPointerClick(new EventSystems.PointerEventData());
+					Step();
+					break;
 				case "send" when parts.Length >= 3:
 					Send(parts[1], parts[2], parts.Length > 3 ? Rest(3) : null, output);
 					Step();
@@ -74,7 +81,7 @@ namespace UnityEngine
 			return !QuitRequested;
 		}
 
-		static GameObject FindByPath(string path) => World.Find(path, false) ?? World.Find(path, true);
+		static GameObject FindByPath(string path) => World.Find(path, true);
 
 		// as a button's persistent listener: the public method of that name on the object's components
 		static void Send(string path, string method, string arg, TextWriter output)

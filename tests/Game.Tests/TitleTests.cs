@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The Title screen's skins, ad rewards, redeem codes, shop, daily tasks and the starts behind ads or membership.</summary>
@@ -28,21 +27,21 @@ public class TitleTests
 		var screen = Rule($"send {Title} RightBtnClick");
 		Assert.Contains("Title \"解锁条件\"", screen);
 		Assert.Contains("Value \"100\"", screen);
-		Assert.True(T.unLock.gameObject.activeSelf);
-		Play.Do($"send {Title} UnLock", $"send {Title} Equip");
+		Play.Do($"click {Title}/Skin/UnLock", $"click {Title}/Skin/Equip");
 		Assert.Equal(50, GameCtrl.instance.coin);
 		Assert.Equal(1, PlayerPrefs.GetInt("CircleIndex"));
 		Play.Do($"send {Title} RightBtnClick");
-		Assert.False(T.unLock.gameObject.activeSelf);   // 300 coins, 50 owned
+		Assert.Contains("no button to press", Play.Do($"click {Title}/Skin/UnLock"));   // 300 coins, 50 owned: hidden
+		Assert.Equal(50, GameCtrl.instance.coin);
 
 		Play.Do($"send {Title} SelecteSkinState true");
 		Assert.True(T.skinSelected.activeSelf);
 		Assert.Contains("等级3级", Rule($"send {Title} SelectSkin 3"));
 		Assert.Contains("3日登陆", Rule($"send {Title} RightBtnClick"));
 		Assert.Contains("累计10局第一", Rule($"send {Title} RightBtnClick"));
-		Play.Do($"send {Title} LeftBtnClick", $"send {Title} LeftBtnClick", $"send {Title} LeftBtnClick", $"send {Title} LeftBtnClick");
 		PlayerPrefs.SetInt("coin", 100);
-		Play.Do($"send {Title} UnLock", $"send {Title} Equip", $"send {Title} RightBtnClick", $"send {Title} OpenMain");
+		Play.Do($"send {Title} LeftBtnClick", $"send {Title} LeftBtnClick", $"send {Title} LeftBtnClick", $"send {Title} LeftBtnClick");
+		Play.Do($"click {Title}/Skin/UnLock", $"click {Title}/Skin/Equip", $"send {Title} RightBtnClick", $"click {Title}/Skin/Back");
 		Assert.Equal(1, PlayerPrefs.GetInt("SkinIndex"));   // the equipped skin and circle, not the last ones looked at
 		Assert.Equal(GameCtrl.instance.ArrayCircleColor[1], T.skinRenderer.GetColor("_Color"));
 		Assert.Equal("circle1", TitleCircle.GetComponent<SpriteRenderer>().sprite.name);
@@ -94,16 +93,17 @@ public class TitleTests
 	public void WatchedAdsUnlockACircleAtItsCountAndWithoutFillNothingIsCounted()
 	{
 		Play.Start();
-		Play.Do($"send {Title} OpenSkin", $"send {Title} SelectCircle 11");
-		Assert.Contains("Count \"0/3\"", Play.Screen());
-		Assert.Contains("没有广告", NoFill($"send {Title} ADGet"));
-		Play.Do($"send {Title} ADGet", "wait 0.1", $"send {Title} ADGet", "wait 0.1");
-		Assert.Contains("Count \"2/3\"", Play.Screen());
-		Assert.Equal(0, PlayerPrefs.GetInt("UnLockCircle11"));
-		Play.Do($"send {Title} ADGet", "wait 0.1");
-		Assert.Equal(1, PlayerPrefs.GetInt("UnLockCircle11"));
-		Assert.Equal(11, PlayerPrefs.GetInt("CircleIndex"));
-		Assert.Equal("eff6(Clone)", TitleCircle.GetChild(0).name);
+		const string ad = Title + "/Skin/ADGet";
+		Play.Do($"send {Title} OpenSkin", $"send {Title} SelectCircle 3");   // the level-10 circle, or five ads
+		Assert.Contains("Count \"0/5\"", Play.Screen());
+		Assert.Contains("没有广告", NoFill($"click {ad}"));
+		for (int i = 0; i < 4; i++) Play.Do($"click {ad}", "wait 0.1");
+		Assert.Contains("Count \"4/5\"", Play.Screen());
+		Assert.Equal(0, PlayerPrefs.GetInt("UnLockCircle3"));
+		Play.Do($"click {ad}", "wait 0.1");
+		Assert.Equal(1, PlayerPrefs.GetInt("UnLockCircle3"));
+		Assert.Equal(3, PlayerPrefs.GetInt("CircleIndex"));
+		Assert.Equal("eff2(Clone)", TitleCircle.GetChild(0).name);
 		Assert.False(T.unLockRoot.activeSelf);
 	}
 
@@ -201,7 +201,7 @@ public class TitleTests
 	}
 
 	static TaskItem[] Items => T.taskpanel.GetComponentsInChildren<TaskItem>();
-	static void Click(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
+	const string Tasks = Title + "/Tasks/CG/BG", Row = Tasks + "/Items/TaskItem(Clone)";
 
 	[Fact]
 	public void DailyTasksCountRoundsPayTheirRewardsAndTheTotalAndANewDayResets()
@@ -209,33 +209,33 @@ public class TitleTests
 		Play.Start();
 		Play.Do($"send {Title} StartGame", "wait 3");
 		GameCtrl.GameOverEvent();
-		Play.Do("wait 1", "send Canvas/Finish ChangeToTitle 1", "wait 1", $"send {Title} OpenTask", "wait 0.3");
+		Play.Do("wait 1", "click Canvas/Finish/Continue", "wait 1", $"click {Title}/Main/TaskBtn", "wait 0.3");
 		var screen = Play.Screen();
 		Assert.Contains("经典模式游戏2局", screen);
 		Assert.Contains("Progress \"1/2\"", screen);   // one round played
 		Assert.Contains("TotalCoin \"X100\"", screen);
 		Assert.False(Items[0].getBtn.activeSelf);
 		Assert.True(Items[0].getByADBtn.activeSelf);
+		int coins = GameCtrl.instance.coin;
+		Assert.Contains("no button to press", Play.Do($"click {Row}/Get", $"click {Tasks}/GetTotal"));   // unfinished: hidden
+		Assert.Equal(coins, GameCtrl.instance.coin);
 
 		PlayerPrefs.SetInt("TaskCountnormalplay2", 2);
 		PlayerPrefs.SetInt("TaskCountnormalGet1", 0);
-		Play.Do("send Canvas/Title/Tasks CloseTask", "wait 0.3", $"send {Title} OpenTask");
+		Play.Do($"click {Tasks}/Close", "wait 0.3", $"click {Title}/Main/TaskBtn");
 		Assert.True(Items[0].getBtn.activeSelf);
 		Assert.False(Items[0].getByADBtn.activeSelf);
-		int coins = GameCtrl.instance.coin;
-		Click(Items[0].getBtn);
-		Click(Items[1].getByADBtn);
-		Play.Do("wait 0.1");
+		Play.Do($"click {Row}/Get", $"click {Row}#2/GetByAD", "wait 0.1");   // the second row
 		Assert.Equal(coins + 20 + 25, GameCtrl.instance.coin);
 		Assert.All(Items, i => Assert.True(i.hasGet.activeSelf));
 		Assert.Contains("TotalProgress \"2/2\"", Play.Screen());
-		Play.Do("send Canvas/Title/Tasks GetTotle");
+		Play.Do($"click {Tasks}/GetTotal");
 		Assert.Equal(coins + 145, GameCtrl.instance.coin);
 		Assert.DoesNotContain("领取总奖励", Play.Screen());
 
 		PlayerPrefs.SetInt("TaskNewDay", 0);
 		PlayerPrefs.SetString("TaskFirstDay", DateTime.Now.AddDays(-1.5).Ticks.ToString());
-		NoFill("send Canvas/Title/Tasks CloseTask", "wait 0.3", $"send {Title} OpenTask", "wait 0.3");
+		NoFill($"click {Tasks}/Close", "wait 0.3", $"click {Title}/Main/TaskBtn", "wait 0.3");
 		screen = Play.Screen();
 		Assert.Contains("射击模式游戏2局", screen);
 		Assert.Contains("TotalCoin \"X150\"", screen);
