@@ -178,7 +178,8 @@ namespace UnityEngine
 		{
 			if (!g.activeInHierarchy || g.GetComponent<CanvasGroup>() is CanvasGroup cg && cg.enabled && cg.alpha <= 0 || OffScreen(g.transform, canvas)) return false;
 			var line = new StringBuilder(new string(' ', depth * 2)).Append(g.name);
-			if (World.Twin(g) > 1) line.Append('#').Append(World.Twin(g));   // the path step that reaches it
+			int twin = World.Twin(g);
+			if (twin > 1) line.Append('#').Append(twin);   // the path step that reaches it
 			bool shows = false;
 			foreach (var c in g.components)
 			{
