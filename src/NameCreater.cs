@@ -39,7 +39,8 @@ public class NameCreater : MonoBehaviour
         var playerName = PlayerPrefs.GetString("PlayerName");
         if (string.IsNullOrEmpty(playerName))
         {
-            PlayerPrefs.SetString("PlayerName", "高手请改名");
+            playerName = "高手请改名";
+            PlayerPrefs.SetString("PlayerName", playerName);
         }
 
         return playerName;

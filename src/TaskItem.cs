@@ -29,6 +29,12 @@ public class TaskItem : MonoBehaviour
 
 	static readonly string[] modeNames = { "经典模式", "射击模式", "快乐模式" };
 
+	void Awake()
+	{
+		getBtn.GetComponent<Button>().onClick.AddListener(GetReward);
+		getByADBtn.GetComponent<Button>().onClick.AddListener(GetRewardByAD);
+	}
+
 	public void SyncTaskInfo(TaskPanel.Task task, bool showAD)
 	{
 		int type = (int)task.taskType;

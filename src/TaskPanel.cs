@@ -111,7 +111,7 @@ public class TaskPanel : MonoBehaviour
 			PlayerPrefs.SetInt("TaskCount" + (Task.TaskType)i, 0);
 		}
 		PlayerPrefs.SetInt("TotleTaskGet", 0);
-		PlayerPrefs.SetInt("TaskNewDay", System.DateTime.Now.Day);
+		PlayerPrefs.SetInt("TaskNewDay", (int)(System.DateTime.Today.Ticks / System.TimeSpan.TicksPerDay));
 	}
 	public void Awake()
 	{
@@ -141,9 +141,9 @@ public class TaskPanel : MonoBehaviour
 
 	public bool CheckNewDay()
 	{
-		if (System.DateTime.Now.Day != PlayerPrefs.GetInt("TaskNewDay", 0))
+		if ((int)(System.DateTime.Today.Ticks / System.TimeSpan.TicksPerDay) != PlayerPrefs.GetInt("TaskNewDay", 0))
 		{
-			PlayerPrefs.SetInt("TaskNewDay", System.DateTime.Now.Day);
+			PlayerPrefs.SetInt("TaskNewDay", (int)(System.DateTime.Today.Ticks / System.TimeSpan.TicksPerDay));
 			TaskNewDay();
 			return true;
 		}

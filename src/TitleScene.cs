@@ -133,11 +133,11 @@ public class TitleScene : SceneCtrl
         ins = this;
         PayBtn.SetActive(false);
         canPlayRandomNameAD = true;
-        if (DateTime.Now.Day != PlayerPrefs.GetInt("NewDay"))
+        if ((int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay) != PlayerPrefs.GetInt("NewDay"))
         {
             TaskPanel.TaskNewDay();
 
-            PlayerPrefs.SetInt("NewDay", DateTime.Now.Day);
+            PlayerPrefs.SetInt("NewDay", (int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay));
             int count = PlayerPrefs.GetInt("LoginCount");
             count++;
             PlayerPrefs.SetInt("LoginCount", count);
@@ -768,8 +768,8 @@ public class TitleScene : SceneCtrl
         skinIndex = index;
         TJCfg.WaitForData(() =>
         {
-            tryskin.SetActive(TJCfg.adOpen);
-            adgetSkin.SetActive(TJCfg.adOpen);
+            tryskin.SetActive(tryskin.activeSelf && TJCfg.adOpen);
+            adgetSkin.SetActive(adgetSkin.activeSelf && TJCfg.adOpen);
         });
     }
 
@@ -824,8 +824,8 @@ public class TitleScene : SceneCtrl
             }
             TJCfg.WaitForData(() =>
             {
-                tryskin.SetActive(TJCfg.adOpen);
-                adgetSkin.SetActive(TJCfg.adOpen);
+                tryskin.SetActive(tryskin.activeSelf && TJCfg.adOpen);
+                adgetSkin.SetActive(adgetSkin.activeSelf && TJCfg.adOpen);
             });
         }
         CircleSprite.GetComponent<CircelSkin>().SetCircle(index);
@@ -841,6 +841,18 @@ public class TitleScene : SceneCtrl
         TJAds.Param p = new TJAds.Param();
         p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () =>
         {
+            if (skinState == SkinState.skin)
+            {
+                int skincount = PlayerPrefs.GetInt("ADGetSkin" + skinIndex, 0) + 1;
+                PlayerPrefs.SetInt("ADGetSkin" + skinIndex, skincount);
+                if (skincount >= skinItems[skinIndex].tryCount)
+                {
+                    PlayerPrefs.SetInt("UnLockSkin" + skinIndex, 1);
+                    PlayerPrefs.SetInt("SkinIndex", skinIndex);
+                }
+                SelectSkin(skinIndex);
+                return;
+            }
             int adcount = PlayerPrefs.GetInt("ADGetCircle" + curcircleIndex, 0);
             adcount += 1;
             PlayerPrefs.SetInt("ADGetCircle" + curcircleIndex, adcount);
@@ -1388,6 +1400,8 @@ public class TitleScene : SceneCtrl
 
     public void CheckGiftShow()
 	{
+        gift.transform.DOKill();
+        gift.transform.localScale = Vector3.one;
         if (ZenleLor.channel == "huawei")
         {
             gift.SetActive(false);
@@ -1431,8 +1445,11 @@ public class TitleScene : SceneCtrl
                 DateTime lastTime = new DateTime(ticks);
                 if (!((System.DateTime.Now - lastTime).TotalMinutes < 60))
                 {
-                    PlayerPrefs.SetInt("CircleIndex", 0);
-                    CircleSprite.GetComponent<CircelSkin>().SetCircle(0);
+                    if (PlayerPrefs.GetInt("CircleIndex") == i && PlayerPrefs.GetInt("UnLockCircle" + i, 0) == 0)
+                    {
+                        PlayerPrefs.SetInt("CircleIndex", 0);
+                        CircleSprite.GetComponent<CircelSkin>().SetCircle(0);
+                    }
                     PlayerPrefs.DeleteKey("BuffTimeCircle" + i);
                 }
             }

@@ -3,8 +3,10 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		/// <summary>Seconds; placeholder clips last one second.</summary>
-		public float length = 1;
+		AudioClip() { }
+		/// <summary>Seconds.</summary>
+		public float length { get; private set; }
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, length = (float)lengthSamples / frequency };
 	}
 
 	public class AudioSource : Behaviour

@@ -110,8 +110,6 @@ namespace UnityEngine
 			{
 				case null: return null;
 				case Object o: return map.TryGetValue(o, out var m) ? m : o;
-				case Delegate d when d.Target is Object t && map.TryGetValue(t, out var tm): // a persistent listener on an object of the clone
-					return Delegate.CreateDelegate(d.GetType(), tm, d.Method);
 				case Array a:
 					var arr = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
 					for (int i = 0; i < a.Length; i++) arr.SetValue(CopyValue(a.GetValue(i), map), i);

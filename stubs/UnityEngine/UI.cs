@@ -15,7 +15,7 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent
 	{
-		[SerializeField] List<UnityAction> calls = new List<UnityAction>();
+		List<UnityAction> calls = new List<UnityAction>();   // added at run time: not serialized, so Instantiate does not copy them
 		public void AddListener(UnityAction call) => calls.Add(call);
 		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
 	}

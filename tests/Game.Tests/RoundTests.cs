@@ -231,15 +231,16 @@ public class RoundTests
 		Assert.Equal(1, PlayerPrefs.GetInt("TaskCountnormalGet1"));
 		Assert.Equal(1, PlayerPrefs.GetInt("TaskCountnormalplay2"));
 
-		// ExtraCoin: after the reward ad the Title opens, and the next Finish pays its coins three times
+		// ExtraCoin: the reward ad pays this round's coins three times, then the Title opens; the next Finish pays its coins once
 		Play.Do("send Canvas/Finish ExtraCoin", "wait 1.5");
 		Assert.Equal(SceneManager.SceneName.Title, SceneManager.CurrentScene);
+		Assert.Equal(3 * 40, GameCtrl.instance.coin);
 		int coins = GameCtrl.instance.coin;
 		StartRound("StartGame");
 		Me.PlayerScore = 20;                                    // lower than the first round's 30
 		EndRoundAfter(1);
 		int paid = int.Parse(GameObject.Find("Canvas/Finish/AddCoin").GetComponent<UnityEngine.UI.Text>().text.TrimStart('+'));
-		Assert.Equal(coins + 3 * paid, GameCtrl.instance.coin);
+		Assert.Equal(coins + paid, GameCtrl.instance.coin);
 		Assert.Equal(2, PlayerPrefs.GetInt("TaskCountnormalplay2"));
 		Play.Do("send Canvas/Finish ChangeToTitle 1", "wait 1.5");
 		Assert.Contains("开始游戏", Play.Screen());

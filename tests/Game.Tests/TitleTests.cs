@@ -105,6 +105,20 @@ public class TitleTests
 		Assert.Equal(3, PlayerPrefs.GetInt("CircleIndex"));
 		Assert.Equal("eff2(Clone)", TitleCircle.GetChild(0).name);
 		Assert.False(T.unLockRoot.activeSelf);
+
+		Play.Do($"send {Title} SelecteSkinState true");   // an owned skin offers no ads
+		Assert.False(T.tryskin.activeSelf || T.adgetSkin.activeSelf);
+		T.skinItems[1].tryCount = 2;                       // a skin offered for two ads counts its own
+		Play.Do($"send {Title} SelectSkin 1", $"click {ad}", "wait 0.1");
+		Assert.Contains("Count \"1/2\"", Play.Screen());
+		Play.Do($"click {ad}", "wait 0.1");
+		Assert.Equal(1, PlayerPrefs.GetInt("UnLockSkin1"));
+		Assert.Equal(5, PlayerPrefs.GetInt("ADGetCircle3"));
+		var channel = VELMENEX.APP.Api.channel;
+		VELMENEX.APP.Api.channel = "huawei";               // the channel that hides the circles' ad buttons
+		try { Play.Do($"send {Title} SelecteSkinState false", $"send {Title} SelectCircle 4"); }
+		finally { VELMENEX.APP.Api.channel = channel; }
+		Assert.False(T.tryskin.activeSelf || T.adgetSkin.activeSelf);
 	}
 
 	[Fact]
@@ -133,6 +147,12 @@ public class TitleTests
 		PlayerPrefs.SetInt("UnLockCircle14", 1);
 		Play.Do($"send {Title} CheckGiftShow");
 		Assert.False(T.gift.activeSelf);
+
+		PlayerPrefs.SetInt("UnLockCircle1", 1);            // a trial that ends while a bought circle is worn leaves it on
+		PlayerPrefs.SetInt("CircleIndex", 1);
+		PlayerPrefs.SetString("BuffTimeCircle12", Ticks(61));
+		Play.Restart();
+		Assert.Equal(1, PlayerPrefs.GetInt("CircleIndex"));
 	}
 
 	[Fact]

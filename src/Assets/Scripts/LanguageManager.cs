@@ -36,7 +36,7 @@ public class LanguageManager : MonoBehaviour
 
     static void LoadTextAsset()
     {
-        string[] lines = (Resources.Load("Language") as TextAsset).text.Split("\n"[0]);
+        string[] lines = (Resources.Load("Language") as TextAsset).text.TrimEnd("\n"[0]).Split("\n"[0]);
         Array = new string[lines.Length][];
         for (int i = 0; i < lines.Length; i++)
         {
@@ -65,7 +65,7 @@ public class LanguageManager : MonoBehaviour
 
     public static int GetTextID(string _str)
     {
-        for (int i = 0; i < Array.GetLength(0)-1; i++)
+        for (int i = 0; i < Array.GetLength(0); i++)
         {
             if (_str == Array[i][0])
             {

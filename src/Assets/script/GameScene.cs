@@ -416,6 +416,7 @@ public class GameScene : SceneCtrl
 
                     ZenleLor.ShowToast("暂无广告");
                 }));
+            TJAds.ShowReward(p);
         }
         TimerManager.AddDelayTimer("delay", 0.5f, (artt) =>
         {
@@ -495,7 +496,7 @@ public class GameScene : SceneCtrl
     }
     void TryUseSkin()
     {
-        skik.sprite = spritesSkins[Random.Range(1, spritesSkins.Length - 1)];
+        skik.sprite = spritesSkins[Random.Range(1, spritesSkins.Length)];
     }
     public void OnCloseAdsClick(bool right)
     {

@@ -171,7 +171,7 @@ public class FinishScene : SceneCtrl {
             addexp.text = "+" + sumExp;
             addcoin.text = "+" + sumCoin;
             Addexp(sumExp);
-            coinUnit.AddCoin(sumCoin * adCoinNum, addcoin.transform.position, 0.5f);
+            coinUnit.AddCoin(sumCoin, addcoin.transform.position, 0.5f);
 
             var rateCount = PlayerPrefs.GetInt("rateCount", 0);
             rateCount++;
@@ -222,6 +222,7 @@ public class FinishScene : SceneCtrl {
 
     public void ChangeToTitle (int num) {
         adCoinNum = num;
+        coinUnit.AddCoin(int.Parse(addcoin.text) * (adCoinNum - 1), addcoin.transform.position);
         TJGsa.Event(new TJGsa.Param{ id = "jxyx" });
         SceneManager.instance.ChangeTo(SceneManager.SceneName.Title);
         if (GameCtrl.instance.GameMode==GameMode.happy) {
