@@ -11,18 +11,18 @@ public class BornEffect : MonoBehaviour
     private List<Material> mats;
     public void ShwoEffect(Color color)
     {
-        if (mats==null)
+        if (mats==null || mats.Count==0)
         {
             mats = new List<Material>();
             mats.Add( BornMatHelper.ins.GetMat1(color));
             mats.Add( BornMatHelper.ins.GetMat1(color));
             mats.Add( BornMatHelper.ins.GetMat2(color));
             mats.Add( BornMatHelper.ins.GetMat2(color));
-            renderer1.materials[0] = mats[mats.Count-4];
-            renderer2.materials[0] = mats[mats.Count-3];
-            renderer3.materials[0] = mats[mats.Count-2];
-            renderer4.materials[0] = mats[mats.Count-1];
-            TimerManager.Destroy("delayDestory");
+            renderer1.material = mats[mats.Count-4];
+            renderer2.material = mats[mats.Count-3];
+            renderer3.material = mats[mats.Count-2];
+            renderer4.material = mats[mats.Count-1];
+            TimerManager.Destroy("delayDestory"+gameObject.GetInstanceID());
             TimerManager.AddDelayTimer("delayDestory"+gameObject.GetInstanceID(), 1,
                 (args) =>
                 {
@@ -39,7 +39,7 @@ public class BornEffect : MonoBehaviour
     public void Close()
     {
         if (mats==null) return;
-        TimerManager.Destroy("delayDestory");
+        TimerManager.Destroy("delayDestory"+gameObject.GetInstanceID());
         foreach (var mat in mats)
         {
             if (mat!=null) DestroyImmediate(mat);

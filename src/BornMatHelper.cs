@@ -25,14 +25,14 @@ public class BornMatHelper : MonoBehaviour
     public Material GetMat1(Color color)
     {
         var newMat = Instantiate(born1);
-        newMat.SetColor("_Tint Color",color);
+        newMat.SetColor("_TintColor",color);
         return newMat;
     }
     
     public Material GetMat2(Color color)
     {
         var newMat = Instantiate(born2);
-        newMat.SetColor("_Tint Color",color);
+        newMat.SetColor("_TintColor",color);
         return newMat;
     }
 }

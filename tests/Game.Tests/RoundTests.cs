@@ -69,6 +69,7 @@ public class RoundTests
 	public void TouchingFreeNpcsGathersThemAndTheScoreGrowsAndShrinksThePlayer()
 	{
 		Play.Start();
+		PlayerPrefs.SetInt("SkinIndex", 2);                    // a colour other than white
 		StartRound("StartGame");
 		var npc = Free.GetComponentsInChildren<NPC>().OrderBy(n => (n.transform.position - Me.transform.position).sqrMagnitude).First();
 		float score = Me.Score, total = Me.PlayerScore;
@@ -78,6 +79,7 @@ public class RoundTests
 		Assert.Same(GameCtrl.instance.NPCParentTran[1], npc.transform.parent);
 		Assert.Equal(score + 1, Me.Score);
 		Assert.Equal(total + 1, Me.PlayerScore);
+		Assert.Equal(Me.mColor, npc.bornEffect.renderer1.material.GetColor("_TintColor"));   // the born effect in my colour
 
 		Me.Score = 9;
 		Assert.Equal(9, Me.Score);                              // under size 1's 1 * 10 + 0 * 10
@@ -108,6 +110,10 @@ public class RoundTests
 		Assert.Null(npc.Master);
 		Assert.Same(Free, npc.transform.parent);
 		Assert.Equal(score - 1, Me.Score);
+		npc.transform.position = Me.transform.position + new Vector3(0.3f, 0, 0);   // gathered again: the born effect shows again
+		Play.Do("wait 0.1");
+		Assert.True(npc.bornEffect.gameObject.activeSelf && npc.bornEffect.renderer4.material != null);
+		Assert.Equal(Me.mColor, npc.bornEffect.renderer4.material.GetColor("_TintColor"));
 	}
 
 	[Fact]
@@ -118,9 +124,11 @@ public class RoundTests
 		var eater = GameCtrl.ListPlayers[1];
 		eater.Score = 10;
 		Play.Do("wait 0.6");
+		int deaths = VELMENEX.GSA.Api.Events.Count(e => e.id == "Frcp");
 		eater.PlayerRig.position = Me.transform.position;     // any NPCs of mine go to the bigger one first
 		Play.Do("wait 0.2");
 		Assert.False(Me.isAlive);
+		Assert.Equal(deaths + 1, VELMENEX.GSA.Api.Events.Count(e => e.id == "Frcp"));   // eaten once
 		Assert.Empty(Me.ListNPC);
 		Assert.Equal(0, GameCtrl.KillCount);
 		Assert.Contains("ReviveCount\n      Text \"即将复活\"\n      3 \"3\"", Play.Screen());
@@ -143,7 +151,7 @@ public class RoundTests
 		}
 		Assert.False(victim.isAlive);
 		Assert.Empty(victim.ListNPC);
-		Assert.True(GameCtrl.KillCount > kills);
+		Assert.Equal(kills + 1, GameCtrl.KillCount);
 		float eaten = Time.time;
 		Assert.Equal(Me.mName.text + " 吃掉了 " + victim.mName.text, GameScene.instance.aName.text + " 吃掉了 " + GameScene.instance.bName.text);
 		Play.Do("wait 0.1");                                   // the kill banner grows in

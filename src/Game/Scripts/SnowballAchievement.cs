@@ -81,7 +81,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
 				{
 					aChamp.TryAchieving();
 				});
-		aChamp.RegisterRatioFunc(() => score.BestOrder / (float)1);
+		aChamp.RegisterRatioFunc(() => score.BestOrder == 1 ? 1 : 0);
 		aChamp.RegisterRatioTextFunc(() => $"最佳 {score.BestOrder}");
 		aChamp.AddListenerOnAchieved(a =>
 		{

@@ -17,11 +17,11 @@ public class StarAnimation : MonoBehaviour
 		transform.position = start;
 		var dist = UnityEngine.Random.insideUnitCircle * startCircleDistance;
 
-		transform.DOLocalMove(start + new Vector3(dist.x, dist.y), 0.35f)
+		transform.DOMove(start + new Vector3(dist.x, dist.y), 0.35f)
 			.SetEase(Ease.OutQuint)
 			.OnComplete(() =>
 			{
-				transform.DOLocalMove(goal, 0.25f)
+				transform.DOMove(goal, 0.25f)
 					.OnComplete(() =>
 					{
 						OnComplete?.Invoke();

@@ -228,7 +228,7 @@ public class Player : MonoBehaviour
             if (needChangeDir)
             {
                 needChangeDir = false;
-                OpponentAngle += Random.Range(0, 100) < 50 ? -90 : 90;
+                OpponentAngle += (Random.Range(0, 100) < 50 ? -90 : 90) * Mathf.Deg2Rad;
                 _dir.x = Mathf.Cos(OpponentAngle);
                 _dir.z = Mathf.Sin(OpponentAngle);
             }
@@ -328,7 +328,7 @@ public class Player : MonoBehaviour
         Score = 0;
 
         Size = SizeRange.x;
-        OpponentAngle = Random.Range(0, 360);
+        OpponentAngle = Random.Range(0, 360) * Mathf.Deg2Rad;
         if (!isOpponent || (isOpponent && Random.Range(0, 100) < 10))
         {
             for (int i = 0; i < TitleScene.StartNPCCount; i++)
@@ -448,7 +448,7 @@ public class Player : MonoBehaviour
             }
 
             Player player = other.transform.GetComponent<Player>();
-            if (player != null)
+            if (player != null && player.isAlive)
             {
 
 
@@ -467,6 +467,7 @@ public class Player : MonoBehaviour
                 {
                     BeKilled(player);
                     GameScene.instance.ShowKillInfo(player.mName, mName);
+                    if (!player.isOpponent) GameCtrl.KillCount++;
                     return;
                 }
             }

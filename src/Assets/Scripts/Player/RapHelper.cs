@@ -43,7 +43,7 @@ public class RapHelper : MonoBehaviour
         {
             return;
         }
-        if (alpgo != null)
+        if (alpgo != null && alpgo == other.gameObject)
         {
             alpgo.GetComponent<Renderer>().material.shader = Shader.Find("Legacy Shaders/Diffuse");
 

@@ -21,7 +21,6 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
 
     private void Start()
     {
-        PlayerPrefs.DeleteAll();
         currentExp = ScoreManager.Instance.Exp;
         Init();
 

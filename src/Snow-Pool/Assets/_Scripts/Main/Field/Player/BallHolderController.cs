@@ -70,7 +70,7 @@ public class BallHolderController : MonoBehaviour {
 
         StateManager.CountDown.OnStart.Subscribe(_ => {
             Init();
-        });
+        }).AddTo(this);
 
         OnKillPlayer += (enemyKillCount) => {
             killCount++;
@@ -101,7 +101,7 @@ public class BallHolderController : MonoBehaviour {
             catch (Exception exception)
             {
             }
-        });
+        }).AddTo(this);
     }
 
     public void initState()
