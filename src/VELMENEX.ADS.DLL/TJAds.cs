@@ -101,7 +101,8 @@ public static class TJAds
 			{
 				case RuntimePlatform.Android:
 					{
-						string adtags = new AndroidJavaClass("tj.ADS.ExApi").CallStatic<string>("ADTags");
+						using var exApi = new AndroidJavaClass("tj.ADS.ExApi");
+						string adtags = exApi.CallStatic<string>("ADTags");
 						Debug.Log("ADTags = " + adtags);
 						return JsonConvert.DeserializeObject<List<Tag>>(adtags);
 					}

@@ -15,7 +15,7 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-	public class UnityWebRequest
+	public class UnityWebRequest : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly string url;
@@ -26,6 +26,7 @@ namespace UnityEngine.Networking
 		public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 		public string error { get; private set; }
 		public bool isDone => operation != null && operation.isDone;
+		public void Dispose() { }   // nothing native to release here
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{

@@ -21,7 +21,7 @@ public class UnityWebRequestHelper : MonoBehaviour
 
 	static IEnumerator Send(string url, System.Action<UnityWebRequest> action)
 	{
-		var request = UnityWebRequest.Get(url);
+		using var request = UnityWebRequest.Get(url);
 		request.SendWebRequest();
 		while (!request.isDone)
 		{
