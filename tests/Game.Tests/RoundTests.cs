@@ -278,7 +278,7 @@ public class RoundTests
 
 		Play.Do("send Canvas/Game TryUseSkinClick", "wait 0.1");
 		Assert.DoesNotContain("试用皮肤", Play.Screen());
-		Assert.Contains(GameScene.instance.skik.sprite.name, new[] { "skin1", "skin2" });
+		Assert.Contains(GameScene.instance.skik.sprite.name, new[] { "skin1", "skin2", "skin3" });   // any but the default, the last too
 		Play.Do("send Canvas/Game OnCloseAdsClick true");
 		Assert.DoesNotContain("看视频+20金币", Play.Screen());
 	}
