@@ -103,6 +103,10 @@ public class TaskPanel : MonoBehaviour
 		curCount += count;
 		PlayerPrefs.SetInt("TaskCount" + taskType, curCount);
 	}
+	/// <summary>
+	/// 今天是第几天（日期不同即为新的一天）
+	/// </summary>
+	public static int Today => (int)(System.DateTime.Today.Ticks / System.TimeSpan.TicksPerDay);
 	public static void TaskNewDay()
 	{
 		for (int i = 0; i < (int)Task.TaskType.end; i++)
@@ -111,7 +115,7 @@ public class TaskPanel : MonoBehaviour
 			PlayerPrefs.SetInt("TaskCount" + (Task.TaskType)i, 0);
 		}
 		PlayerPrefs.SetInt("TotleTaskGet", 0);
-		PlayerPrefs.SetInt("TaskNewDay", (int)(System.DateTime.Today.Ticks / System.TimeSpan.TicksPerDay));
+		PlayerPrefs.SetInt("TaskNewDay", Today);
 	}
 	public void Awake()
 	{
@@ -141,9 +145,9 @@ public class TaskPanel : MonoBehaviour
 
 	public bool CheckNewDay()
 	{
-		if ((int)(System.DateTime.Today.Ticks / System.TimeSpan.TicksPerDay) != PlayerPrefs.GetInt("TaskNewDay", 0))
+		if (Today != PlayerPrefs.GetInt("TaskNewDay", 0))
 		{
-			PlayerPrefs.SetInt("TaskNewDay", (int)(System.DateTime.Today.Ticks / System.TimeSpan.TicksPerDay));
+			PlayerPrefs.SetInt("TaskNewDay", Today);
 			TaskNewDay();
 			return true;
 		}

@@ -133,11 +133,11 @@ public class TitleScene : SceneCtrl
         ins = this;
         PayBtn.SetActive(false);
         canPlayRandomNameAD = true;
-        if ((int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay) != PlayerPrefs.GetInt("NewDay"))
+        if (TaskPanel.Today != PlayerPrefs.GetInt("NewDay"))
         {
             TaskPanel.TaskNewDay();
 
-            PlayerPrefs.SetInt("NewDay", (int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay));
+            PlayerPrefs.SetInt("NewDay", TaskPanel.Today);
             int count = PlayerPrefs.GetInt("LoginCount");
             count++;
             PlayerPrefs.SetInt("LoginCount", count);
