@@ -34,7 +34,7 @@ public class RoundTests
 		var screen = Play.Screen();
 		Assert.Contains("Time \"02:00\"", screen);
 		Assert.Contains("StartCount\n      3 \"3\"", screen);
-		Assert.InRange(Object.FindObjectsOfType<NPC>(true).Length, 28, 46);   // 40, but for a few born in (or pushed into) a building, and the opponents' bonus when the player gathers one
+		Assert.InRange(Object.FindObjectsOfType<NPC>(true).Length, 20, 46);   // 40, but for those born in (or pushed into) a building (often 4, at times over 10), and the opponents' bonus when the player gathers one
 		Play.Do("wait 3.5");
 		Assert.Contains("Time \"01:59\"", Play.Screen());
 		Assert.Contains(GameScene.instance.ArrayArrow, a => a.gameObject.activeSelf);                  // opponents off the screen: their arrows at its edge
@@ -178,7 +178,7 @@ public class RoundTests
 		Assert.Contains("Time \"03:00\"", Play.Screen());
 		Assert.Equal("true", PlayerPrefs.GetString("WatchAdsUnlockedShootMode"));
 		Assert.StartsWith("ShootMap", GameCtrl.instance.MapObj.name);
-		Assert.InRange(Object.FindObjectsOfType<NPC>(true).Length, 18, 24);   // 40 * 0.6, but for a few born inside a building
+		Assert.InRange(Object.FindObjectsOfType<NPC>(true).Length, 12, 24);   // 40 * 0.6, but for those born inside a building (often 1 or 2, at times 7)
 	}
 
 	[Fact]

@@ -264,10 +264,10 @@ public class TitleTests
 		Assert.All(Items, i => Assert.False(i.hasGet.activeSelf || i.getBtn.activeSelf || i.getByADBtn.activeSelf));
 	}
 
-	static void StartedWith(int npcs)   // the start's NPCs join 0.5 s in; a stray one nearby may join with them
+	static void StartedWith(int npcs)   // the start's NPCs join 0.5 s in; a few strays nearby may join with them
 	{
 		Assert.Equal(npcs, TitleScene.StartNPCCount);
-		Assert.InRange(GameCtrl.ListPlayers[0].ListNPC.Count, npcs, npcs + 2);
+		Assert.InRange(GameCtrl.ListPlayers[0].ListNPC.Count, npcs, npcs + 3);
 	}
 
 	[Fact]
