@@ -223,7 +223,7 @@ public class TaskPanel : MonoBehaviour
 	void SyncADState()
 	{
 		needShowAD = TJAds.RewardReady();
-		if (ZenleLor.channel.Equals("4399") || ZenleLor.channel.Equals("43992"))
+		if (TJApp.channel.Equals("4399") || TJApp.channel.Equals("43992"))
 		{
 			needShowAD = true;
 		}

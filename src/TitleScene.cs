@@ -160,17 +160,17 @@ public class TitleScene : SceneCtrl
             Debug.LogError(string.Format("没有找到[{0}]对应的图片!", Application.productName));
         }
 
-        if (ZenleLor.channel.Equals("oppo"))
+        if (TJApp.channel.Equals("oppo"))
         {
             cp2.SetActive(true);
             PlayerPrefs.SetInt("lastMode", 1);
         }
 
 
-        if (ZenleLor.channel.Equals("huawei") || ZenleLor.channel.Equals("meizu") ||
-            ZenleLor.channel.Equals("xiaomi") || ZenleLor.channel.Equals("oppo") ||
-            ZenleLor.channel.Equals("samsung")||ZenleLor.channel.Equals("tianzi")
-            ||ZenleLor.channel.Equals("tianzi1"))
+        if (TJApp.channel.Equals("huawei") || TJApp.channel.Equals("meizu") ||
+            TJApp.channel.Equals("xiaomi") || TJApp.channel.Equals("oppo") ||
+            TJApp.channel.Equals("samsung")||TJApp.channel.Equals("tianzi")
+            ||TJApp.channel.Equals("tianzi1"))
         {
             PayBtn.SetActive(true);
             TJIap.Param p = new TJIap.Param();
@@ -225,7 +225,7 @@ public class TitleScene : SceneCtrl
         gift.SetActive(false);
         hutuicanvas.SetActive(true);
         coinUnit.SyncCoin();
-        if (ZenleLor.channel.Equals("oppo"))
+        if (TJApp.channel.Equals("oppo"))
         {
             levelLimit.SetActive(false);
         }
@@ -311,12 +311,12 @@ public class TitleScene : SceneCtrl
         }
         if (!NameCreater.CheckPlayerName(inputField.text))
         {
-            ZenleLor.ShowToast("不能包含英文字符");
+            TJApp.ShowToast("不能包含英文字符");
             return;
         }
         Event("xgkg");
         TJAds.Param p = new TJAds.Param();
-        if(ZenleLor.channel!="huawei")
+        if(TJApp.channel!="huawei")
 		{
             TJAds.ShowNormal(p);
         }
@@ -335,7 +335,7 @@ public class TitleScene : SceneCtrl
         TJAds.Param p = new TJAds.Param();
         if (canPlayRandomNameAD)
         {
-            if (ZenleLor.channel != "huawei")
+            if (TJApp.channel != "huawei")
             {
                 TJAds.ShowNormal(p);
             }
@@ -353,7 +353,7 @@ public class TitleScene : SceneCtrl
       
         if (!GameCtrl.instance.IsHaveWeekMember())//周卡
         {
-            if (ZenleLor.channel != "huawei")
+            if (TJApp.channel != "huawei")
             {
                 TJCfg.WaitForData(() =>
                 {
@@ -387,7 +387,7 @@ public class TitleScene : SceneCtrl
                     if (TJCfg.adOpen)
                         ShootModeFreeUnlocked.SetActive(true);
                     else
-                        ZenleLor.ShowToast("三级解锁");
+                        TJApp.ShowToast("三级解锁");
                 }
                 if (!startTipsPanel.activeSelf)
                 {
@@ -424,7 +424,7 @@ public class TitleScene : SceneCtrl
         });
         p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, () =>
         {
-            ZenleLor.ShowToast("没有广告");
+            TJApp.ShowToast("没有广告");
         });
         TJAds.ShowReward(p);
     }
@@ -463,7 +463,7 @@ public class TitleScene : SceneCtrl
 		startTipsPanel.SetActive(false);
         SuperStart();
         watchAdsTimes++;
-        if (ZenleLor.channel == "huawei" && !GameCtrl.instance.IsHaveWeekMember())
+        if (TJApp.channel == "huawei" && !GameCtrl.instance.IsHaveWeekMember())
         {
             if (watchAdsTimes == 1 || watchAdsTimes % 3 == 0)
             {
@@ -496,7 +496,7 @@ public class TitleScene : SceneCtrl
     public void StartShootGame()
     {
         if (GameCtrl.instance.level >= 3 || 
-            ZenleLor.channel.Equals("oppo") || watchAdsUnlocked)
+            TJApp.channel.Equals("oppo") || watchAdsUnlocked)
         {
             PlayerPrefs.SetInt("lastMode", 1);
             TJGsa.Param p = new TJGsa.Param();
@@ -540,7 +540,7 @@ public class TitleScene : SceneCtrl
         changemodeCount += 1;
         if (changemodeCount > 2 && !isInchangemodeCountCD)
         {
-            if (ZenleLor.channel != "huawei")
+            if (TJApp.channel != "huawei")
             {
                 TJAds.ShowNormal();
             }
@@ -570,7 +570,7 @@ public class TitleScene : SceneCtrl
         StartNPCCount = 6;
         if (selectedGamemode == GameMode.shoot)
         {
-            if (GameCtrl.instance.level >= 3 || ZenleLor.channel.Equals("oppo") || watchAdsUnlocked)
+            if (GameCtrl.instance.level >= 3 || TJApp.channel.Equals("oppo") || watchAdsUnlocked)
             {
                 GameCtrl.instance.GameMode = GameMode.shoot;
                 PlayerPrefs.SetInt("lastMode", 1);
@@ -603,7 +603,7 @@ public class TitleScene : SceneCtrl
             StartNPCCount = 6;
             if (selectedGamemode == GameMode.shoot)
             {
-                if (GameCtrl.instance.level >= 3 || ZenleLor.channel.Equals("oppo") || watchAdsUnlocked)
+                if (GameCtrl.instance.level >= 3 || TJApp.channel.Equals("oppo") || watchAdsUnlocked)
                 {
                     GameCtrl.instance.GameMode = GameMode.shoot;
                     TJGsa.Param ev = new TJGsa.Param();
@@ -814,7 +814,7 @@ public class TitleScene : SceneCtrl
 			{
                 tryskin.SetActive(circleItems[index].tryCount != 0);
                 adgetSkin.SetActive(circleItems[index].tryCount != 0);
-                if (ZenleLor.channel == "huawei")
+                if (TJApp.channel == "huawei")
                 {
                     tryskin.SetActive(false);
                     adgetSkin.SetActive(false);
@@ -1402,7 +1402,7 @@ public class TitleScene : SceneCtrl
 	{
         gift.transform.DOKill();
         gift.transform.localScale = Vector3.one;
-        if (ZenleLor.channel == "huawei")
+        if (TJApp.channel == "huawei")
         {
             gift.SetActive(false);
             return;

@@ -54,7 +54,7 @@ public class Ads : MonoBehaviour
         });
         param.cbi.Add(EventType.没有广告, () =>
         {
-            ZenleLor.ShowToast("暂无广告");
+            TJApp.ShowToast("暂无广告");
         });
         param.cbi.Add(EventType.不发奖励, () =>
         {

@@ -32,7 +32,7 @@ public partial class GameManager : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape)) ZenleLor.Quit();
+        if (Input.GetKeyDown(KeyCode.Escape)) TJApp.Quit();
     }
     
     #region 检查

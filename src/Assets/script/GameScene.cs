@@ -77,7 +77,7 @@ public class GameScene : SceneCtrl
         TimerManager.AddDelayTimer("DelayRevivedelayRevive", 0.5f, (artt) =>
         {
             int countindex = 2;
-            if (ZenleLor.channel != "oppo" && ZenleLor.channel != "huawei")
+            if (TJApp.channel != "oppo" && TJApp.channel != "huawei")
             {
                 TJAds.ShowNormal();
             }
@@ -414,7 +414,7 @@ public class GameScene : SceneCtrl
             p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, new Action(() =>
                 {
 
-                    ZenleLor.ShowToast("暂无广告");
+                    TJApp.ShowToast("暂无广告");
                 }));
             TJAds.ShowReward(p);
         }

@@ -13,7 +13,7 @@ public class ShopScene : SceneCtrl
     {
         coinUnit.SyncCoin();
 
-        if (ZenleLor.channel.Equals("tianzi") || ZenleLor.channel.Equals("tianzi1"))
+        if (TJApp.channel.Equals("tianzi") || TJApp.channel.Equals("tianzi1"))
         {
             if (!TJAds.freeAd)
             {
@@ -88,7 +88,7 @@ public class ShopScene : SceneCtrl
                 break;
         }
         p.cbi.Add(VELMENEX.DevKit.EventType.不发奖励, new System.Action(() => {
-            ZenleLor.ShowToast("支付失败");
+            TJApp.ShowToast("支付失败");
         }));
         TJIap.Purchase(p);
     }

@@ -55,7 +55,7 @@ public class StateManager : HyperCasual.SingletonMonoBehaviour<StateManager>
 		{
 			UpdateSubject.OnNext(Unit.Default);
 
-			if (UnityEngine.Input.GetKeyDown(KeyCode.Escape)) ZenleLor.Quit();
+			if (UnityEngine.Input.GetKeyDown(KeyCode.Escape)) TJApp.Quit();
 		}
 
 		public void FixedUdate()

@@ -46,13 +46,13 @@ public class FinishScene : SceneCtrl {
                 adBtn.transform.DOScale(0.9f, 0.5f).SetLoops(-1, LoopType.Yoyo);
             }
 
-            if (ZenleLor.channel.Equals("meizu")) {
+            if (TJApp.channel.Equals("meizu")) {
                 if (TJCfg.adOpen) {
                     TJAds.ShowNormal(param);
                 } else if (count % 3 == 0) {
                     TJAds.ShowNormal(param);
                 }
-            } else if (ZenleLor.channel.Equals("vivo")) {
+            } else if (TJApp.channel.Equals("vivo")) {
                 TimerManager.AddDelayTimer("waitvivoChaping", UnityEngine.Random.Range(0.5f, 2.5f), args => { TJAds.ShowNormal(param); });
             } else {
                 TJAds.ShowNormal(param);

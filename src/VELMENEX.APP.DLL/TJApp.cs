@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public static class ZenleLor
+public static class TJApp
 {
 	public static string channel { get { return VELMENEX.APP.Api.channel; } }
 	public static void Quit()
