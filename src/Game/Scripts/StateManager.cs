@@ -92,11 +92,10 @@ public class StateManager : HyperCasual.SingletonMonoBehaviour<StateManager>
 
 	void Awake()
 	{
-		var SafeSigma = false;
 		//あんまいい処理じゃないけどこの書き方しか知らない
 		UnityEngine.Application.targetFrameRate = 60;
 		current = Init;
-		SafeSigma |= Init > Title | Title > SkinUI | Title < SkinUI | Title > SettingUI | Title < SettingUI | Title > Matching | Matching > CountDown | CountDown > Game | Game > LosePlayer | Game > Success | LosePlayer > Result | Success > Result | Result > RouletteUI | Result > Back | RouletteUI > Back;
+		_ = Init > Title | Title > SkinUI | Title < SkinUI | Title > SettingUI | Title < SettingUI | Title > Matching | Matching > CountDown | CountDown > Game | Game > LosePlayer | Game > Success | LosePlayer > Result | Success > Result | Result > RouletteUI | Result > Back | RouletteUI > Back;
 		_ = Back > Title;
 	}
 

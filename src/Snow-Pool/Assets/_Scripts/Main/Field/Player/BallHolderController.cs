@@ -185,7 +185,7 @@ public class BallHolderController : MonoBehaviour {
         transform.localScale = Vector3.one * DefScale;
     }
 
-    public bool CanShoot()
+    public bool CannotShoot()
     {
         return (heldBall != null ? heldBall.Size : 0f) < 0.6f;
     }
@@ -197,7 +197,7 @@ public class BallHolderController : MonoBehaviour {
             Debug.Log("Shoot");
         }
 
-        if (CanShoot()) return;
+        if (CannotShoot()) return;
 
         ShootSnowBall();
         MakeSnowBall();
