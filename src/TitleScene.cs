@@ -233,8 +233,8 @@ public class TitleScene : SceneCtrl
         {
             levelLimit.SetActive(GameCtrl.instance.level < 3);
         }
-        expSlider.value = (float)GameCtrl.instance.exp / (float)GameCtrl.instance.GetTotleExp();
-        expText.text = GameCtrl.instance.exp + "/" + (float)GameCtrl.instance.GetTotleExp();
+        expSlider.value = (float)GameCtrl.instance.exp / GameCtrl.instance.GetTotleExp();
+        expText.text = GameCtrl.instance.exp + "/" + GameCtrl.instance.GetTotleExp();
         level.text = GameCtrl.instance.level + "";
 
 		soundopen.SetActive(AudioManager.SoundSwitch);
@@ -580,7 +580,6 @@ public class TitleScene : SceneCtrl
         }
         if (selectedGamemode == GameMode.normal)
         {
-            TJGsa.Param p = new TJGsa.Param();
             GameCtrl.instance.GameMode = GameMode.normal;
             PlayerPrefs.SetInt("lastMode", 0);
             SceneManager.instance.ChangeTo(SceneManager.SceneName.Game);

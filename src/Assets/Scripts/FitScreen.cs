@@ -10,13 +10,13 @@ public class FitScreen : MonoBehaviour {
         float theBaseheight = Height;                    //设计稿高
         float nativeWidth = theBasewidth / theBaseheight;  //设计稿宽高比
         Vector3 finalScale = transform.localScale;
-        if (((float)Screen.width / (float)Screen.height) > nativeWidth)//屏幕宽高比 > 设计稿宽高比
+        if (((float)Screen.width / Screen.height) > nativeWidth)//屏幕宽高比 > 设计稿宽高比
         {
-            finalScale.x *= ((float)Height / (float)Screen.height) * ((float)Screen.width / Width);
+            finalScale.x *= ((float)Height / Screen.height) * ((float)Screen.width / Width);
         }
         else
         {
-            finalScale.y *= ((float)Width / (float)Screen.width) * ((float)Screen.height / Height);
+            finalScale.y *= ((float)Width / Screen.width) * ((float)Screen.height / Height);
         }
         transform.localScale = finalScale;//按比例缩放transform  
 

@@ -323,8 +323,7 @@ public class NPC : MonoBehaviour
     int hp = 5;
     void OnTriggerEnter(Collider other)
     {
-        Bullet bullet = null;
-        bullet = other.GetComponent<Bullet>();
+        Bullet bullet = other.GetComponent<Bullet>();
         if (bullet != null)
         {
             if (Master != null && bullet.player != Master)

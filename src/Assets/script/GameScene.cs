@@ -404,18 +404,18 @@ public class GameScene : SceneCtrl
         if (TJAds.RewardReady())
         {
             TJAds.ShowReward(p);
-            p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, new Action(() =>
+            p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () =>
                 {
                     GameCtrl.ListPlayers[0].AddSixNPC();
-                }));
+                });
         }
         else
         {
-            p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, new Action(() =>
+            p.cbi.Add(VELMENEX.DevKit.EventType.没有广告, () =>
                 {
 
                     TJApp.ShowToast("暂无广告");
-                }));
+                });
             TJAds.ShowReward(p);
         }
         TimerManager.AddDelayTimer("delay", 0.5f, (artt) =>

@@ -40,56 +40,56 @@ public class ShopScene : SceneCtrl
                 p.product.name = "金币300";
                 p.product.description = "金币300";
                 p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励,
-                    new System.Action(() => {
+                    () => {
                         coinUnit.AddCoin(300, Vector3.zero, 0);
-                    }));
+                    });
                 break;
             case 1:
                 p.product.price = 6;
                 p.product.name = "金币600";
                 p.product.description = "金币600";
                 p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励,
-                    new System.Action(() =>
+                    () =>
                     {
                         coinUnit.AddCoin(600, Vector3.zero, 0);
-                    }));
+                    });
                 break;
             case 2:
                 p.product.price = 18;
                 p.product.name = "金币1800";
                 p.product.description = "金币1800";
                 p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励,
-                    new System.Action(() =>
+                    () =>
                     {
                         coinUnit.AddCoin(1800, Vector3.zero, 0);
-                    }));
+                    });
                 break;
             case 3:
                 p.product.price = 33;
                 p.product.name = "金币3300";
                 p.product.description = "金币3300";
                 p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励,
-                    new System.Action(() =>
+                    () =>
                     {
                         coinUnit.AddCoin(3300, Vector3.zero, 0);
-                    }));
+                    });
                 break;
             case 4:
                 p.product.price = 6;
                 p.product.name = "去除广告";
                 p.product.description = "去除广告";
                 p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励,
-                    new System.Action(() =>
+                    () =>
                     {
                         TJAds.freeAd = false;
                         RemoveAdBtn.SetActive(false);
-                    }));
+                    });
 
                 break;
         }
-        p.cbi.Add(VELMENEX.DevKit.EventType.不发奖励, new System.Action(() => {
+        p.cbi.Add(VELMENEX.DevKit.EventType.不发奖励, () => {
             TJApp.ShowToast("支付失败");
-        }));
+        });
         TJIap.Purchase(p);
     }
 

@@ -32,7 +32,7 @@ public class FinishScene : SceneCtrl {
     private void OnEnable () {
         if (!tempBool) {
             coinUnit.SyncCoin();
-            expSlider.value = ((float) GameCtrl.instance.exp / (float) GameCtrl.instance.GetTotleExp());
+            expSlider.value = ((float) GameCtrl.instance.exp / GameCtrl.instance.GetTotleExp());
             expText.text = GameCtrl.instance.exp + "/" + GameCtrl.instance.GetTotleExp();
             level.text = "" + GameCtrl.instance.level;
             tempBool = true;
@@ -196,7 +196,7 @@ public class FinishScene : SceneCtrl {
         if (GameCtrl.instance.Addexp(_exp)) {
             expSlider.DOValue(1, (tempTaotleExp - tempExp) * speed, false).OnComplete(() => {
                 expSlider.value = 0;
-                var value = ((float) GameCtrl.instance.exp / (float) GameCtrl.instance.GetTotleExp());
+                var value = ((float) GameCtrl.instance.exp / GameCtrl.instance.GetTotleExp());
                 expSlider.DOValue(value, ((int) (value*GameCtrl.instance.GetTotleExp())) * speed, false)
                     .OnUpdate(() => {
                         expText.text =
@@ -210,7 +210,7 @@ public class FinishScene : SceneCtrl {
                     tempTaotleExp;
             });
         } else {
-            var value = ((float) GameCtrl.instance.exp / (float) GameCtrl.instance.GetTotleExp());
+            var value = ((float) GameCtrl.instance.exp / GameCtrl.instance.GetTotleExp());
             expSlider.DOValue(value, ((int) (value*GameCtrl.instance.GetTotleExp())) * speed, false)
                 .OnUpdate(() => {
                     expText.text =

@@ -39,7 +39,7 @@ public class DirectionGuide : MonoBehaviour {
             pos.y = Mathf.Clamp(pos.y, 0f, Screen.height);
         }
 
-        transform.position = (Vector3)pos;
+        transform.position = pos;
         transform.rotation = Quaternion.Euler(0f, 0f, angle * Mathf.Rad2Deg);
     }
 }
