@@ -163,7 +163,7 @@ public class TitleScene : SceneCtrl
         if (TJApp.channel.Equals("oppo"))
         {
             cp2.SetActive(true);
-            PlayerPrefs.SetInt("lastMode", 1);
+            PlayerPrefs.SetInt("lastMode", (int)GameMode.shoot);
         }
 
 
@@ -328,7 +328,7 @@ public class TitleScene : SceneCtrl
     public void RandomName()
 	{
         Event("sjan");
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         string namenew = NameCreater.GetName(1, 0)[0];
         inputField.text = namenew;
         NameCreater.SetPlayerName(namenew);
@@ -485,7 +485,7 @@ public class TitleScene : SceneCtrl
         }
 		TJGsa.Event (p);
 
-        PlayerPrefs.SetInt("lastMode",0);
+        PlayerPrefs.SetInt("lastMode", (int)GameMode.normal);
 
         GameCtrl.instance.GameMode = GameMode.normal;
         AudioManager.PlaySound(2);
@@ -498,7 +498,7 @@ public class TitleScene : SceneCtrl
         if (GameCtrl.instance.level >= 3 || 
             TJApp.channel.Equals("oppo") || watchAdsUnlocked)
         {
-            PlayerPrefs.SetInt("lastMode", 1);
+            PlayerPrefs.SetInt("lastMode", (int)GameMode.shoot);
             TJGsa.Param p = new TJGsa.Param();
             p.id = "dscjms";
             TJGsa.Event(p);
@@ -566,14 +566,14 @@ public class TitleScene : SceneCtrl
 
     void WeekMemberStart()
 	{
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         StartNPCCount = 6;
         if (selectedGamemode == GameMode.shoot)
         {
             if (GameCtrl.instance.level >= 3 || TJApp.channel.Equals("oppo") || watchAdsUnlocked)
             {
                 GameCtrl.instance.GameMode = GameMode.shoot;
-                PlayerPrefs.SetInt("lastMode", 1);
+                PlayerPrefs.SetInt("lastMode", (int)GameMode.shoot);
                 SceneManager.instance.ChangeTo(SceneManager.SceneName.Game);
             }
             return;
@@ -581,13 +581,13 @@ public class TitleScene : SceneCtrl
         if (selectedGamemode == GameMode.normal)
         {
             GameCtrl.instance.GameMode = GameMode.normal;
-            PlayerPrefs.SetInt("lastMode", 0);
+            PlayerPrefs.SetInt("lastMode", (int)GameMode.normal);
             SceneManager.instance.ChangeTo(SceneManager.SceneName.Game);
             return;
         }
         if (selectedGamemode == GameMode.happy)
         {
-            PlayerPrefs.SetInt("lastMode", 2);
+            PlayerPrefs.SetInt("lastMode", (int)GameMode.happy);
             Player.LifeCount += 1;
             OpenKuaile();
         }
@@ -595,7 +595,7 @@ public class TitleScene : SceneCtrl
 
     public void SuperStart()
 	{
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         TJAds.Param p = new TJAds.Param();
         p.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () =>
         {
@@ -608,7 +608,7 @@ public class TitleScene : SceneCtrl
                     TJGsa.Param ev = new TJGsa.Param();
                     ev.id = "dscjmsgg";
                     TJGsa.Event(ev);
-                    PlayerPrefs.SetInt("lastMode", 1);
+                    PlayerPrefs.SetInt("lastMode", (int)GameMode.shoot);
                     SceneManager.instance.ChangeTo(SceneManager.SceneName.Game);
                 }     
                 return;
@@ -626,7 +626,7 @@ public class TitleScene : SceneCtrl
                 }
                 TJGsa.Event(ev);
                 GameCtrl.instance.GameMode = GameMode.normal;
-                PlayerPrefs.SetInt("lastMode", 0);
+                PlayerPrefs.SetInt("lastMode", (int)GameMode.normal);
                 SceneManager.instance.ChangeTo(SceneManager.SceneName.Game);
                 return;
             }
@@ -642,7 +642,7 @@ public class TitleScene : SceneCtrl
                     ev.id = "dsklmsgg";
                 }
                 TJGsa.Event(ev);
-                PlayerPrefs.SetInt("lastMode", 2);
+                PlayerPrefs.SetInt("lastMode", (int)GameMode.happy);
                 Player.LifeCount += 1;
                 OpenKuaile();
             }
@@ -692,7 +692,7 @@ public class TitleScene : SceneCtrl
 	/// </summary>
 	public void OpenMain()
 	{
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         skin.gameObject.SetActive(false);
         main.gameObject.SetActive(true);
         skinRenderer.SetColor("_Color", GameCtrl.instance.ArrayCircleColor[PlayerPrefs.GetInt("SkinIndex")]);
@@ -702,7 +702,7 @@ public class TitleScene : SceneCtrl
 	public void OpenSkin()
 	{
         Event("zpf");
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         skin.gameObject.SetActive(true);
 		main.gameObject.SetActive(false);
         SelecteSkinState(false);
@@ -718,7 +718,7 @@ public class TitleScene : SceneCtrl
         {
             Event("gq");
         }
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         skinState = isskin ? SkinState.skin : SkinState.circle;
         skinSelected.SetActive(skinState == SkinState.skin);
         circleSelected.SetActive(skinState == SkinState.circle);
@@ -879,7 +879,7 @@ public class TitleScene : SceneCtrl
     /// </summary>
     public void LeftBtnClick()
 	{
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         if (skinState == SkinState.circle)
         {
             SelectCircle(curcircleIndex - 1);
@@ -894,7 +894,7 @@ public class TitleScene : SceneCtrl
     /// </summary>
     public void RightBtnClick()
 	{
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         if (skinState == SkinState.circle)
         {
             SelectCircle(curcircleIndex + 1);
@@ -911,7 +911,7 @@ public class TitleScene : SceneCtrl
     /// </summary>
     public void Equip()
 	{
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
 		if (skinState == SkinState.circle)
 		{
             PlayerPrefs.SetInt("CircleIndex", curcircleIndex);
@@ -1002,7 +1002,7 @@ public class TitleScene : SceneCtrl
 
 	public void UnLock()
 	{
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         Item unLockItem = null;
         if (skinState == SkinState.skin)
         {
@@ -1275,7 +1275,7 @@ public class TitleScene : SceneCtrl
 
     public void OpenKuaile()
     {
-        PlayerPrefs.SetInt("lastMode", 2);
+        PlayerPrefs.SetInt("lastMode", (int)GameMode.happy);
         GameCtrl.instance.GameMode = GameMode.happy;
         SceneManager.instance.CloseScene(SceneManager.SceneName.Title);
         StateManager.Instance.ShiftTo(StateManager.Matching);

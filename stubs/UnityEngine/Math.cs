@@ -139,7 +139,7 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
-		public const float Deg2Rad = MathF.PI / 180f, Rad2Deg = 180f / MathF.PI;
+		public const float Deg2Rad = MathF.PI / 180f, Rad2Deg = 1f / Deg2Rad;
 		public static float Abs(float v) => MathF.Abs(v);
 		public static int Abs(int v) => Math.Abs(v);
 		public static float Min(float a, float b) => MathF.Min(a, b);

@@ -372,11 +372,11 @@ public class GameScene : SceneCtrl
         temprotate = Vector3.zero;
         if (targetPos.x > 0)
         {
-            temprotate.z = Mathf.Atan(targetPos.y / targetPos.x) * 57.29578f - 90;
+            temprotate.z = Mathf.Atan(targetPos.y / targetPos.x) * Mathf.Rad2Deg - 90;
         }
         else
         {
-            temprotate.z = Mathf.Atan(targetPos.y / targetPos.x) * 57.29578f + 90;
+            temprotate.z = Mathf.Atan(targetPos.y / targetPos.x) * Mathf.Rad2Deg + 90;
         }
         Tip.transform.eulerAngles = temprotate;
 

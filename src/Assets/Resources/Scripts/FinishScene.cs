@@ -233,7 +233,7 @@ public class FinishScene : SceneCtrl {
     }
 
     public void ExtraCoin () {
-        AudioManager.PlaySound(1);
+        AudioManager.PlaySound(AudioRes.ClickForward);
         TJAds.Param param = new TJAds.Param();
         param.cbi.Add(VELMENEX.DevKit.EventType.发放奖励, () => {
             ChangeToTitle(3);
