@@ -5,7 +5,7 @@ using UniRx;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The happy (snowball) round (job 6) and its achievements (job 16).</summary>
+/// <summary>The happy (snowball) round and its achievements.</summary>
 public class HappyTests
 {
 	static GameRuleController Rule => GameRuleController.Instance;
